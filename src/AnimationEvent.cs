@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AnimationEvent : MonoBehaviour {
+	
+	public void SendEvent (string eventType) {
+		DDOLSingleton<EventMgr>.Instance.Send(eventType,"");
+	}
+
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BackgroundAutoAdapt : MonoBehaviour
+{
+	bool isAdapt = false;
+
+	void Awake ()
+	{
+	}
+
+	void OnDestroy ()
+	{
+	}
+
+	void Update()
+	{
+		resize ();
+	}
+
+	private void onOpenOrCloseInnerGame (Message msg)
+	{
+		resize ();
+	}
+
+	private void resize ()
+	{
+		if (RunEnv.Instance == null) {
+			return;
+		}
+		RectTransform rect = RunEnv.CanvasRect;
+		Vector2 size = this.transform.GetComponent<SpriteRenderer> ().bounds.size;
+		if ((rect == null)) {
+			return;
+		}
+	}
+}

@@ -1,0 +1,172 @@
+using System;
+using DG.Tweening;
+using Spine.Unity;
+using UnityEngine;
+
+using XLua;
+
+[LuaCallCSharp(GenFlag.No)]
+public class Cake : MonoBehaviour
+{
+    public Transform mainPlayer;
+    [Tooltip("飞到碰撞目标的速度")]
+    public float flySpeed = 5f;
+    [Tooltip("逃跑速度")]
+    public float escapeSpeed = 2f;
+    [Tooltip("逃跑触发距离")]
+    public float escapeDistance = 9f;
+    [Tooltip("回收x距离")]
+    public float disapearX = 22f;
+    [Tooltip("回收y距离")]
+    public float disapearY = 15f;
+    public bool canEat = true;
+    public CakeType cakeType;
+
+    [Tooltip("睁眼动画名")]
+    public string openEyeAnimName;
+    [Tooltip("闭眼动画名")]
+
+    public string closeEyeAnim;
+    [Tooltip("逃跑动画名")]
+    public string walkAnim;
+
+    private GameObject cirCleEff;
+    private SkeletonAnimation skAnim;
+
+    /// <summary>
+    /// Spawns far off-screen and then moves next to the player, so pos is an offset from
+    /// mainPlayer, which the prefab must already set.
+    /// </summary>
+    public static Cake CreateCake(Transform prefab, Transform parent, Vector3 pos, bool canEat)
+    {
+        Cake comcake = DDOLSingleton<ObjectPoolManager>.Instance.Spawn(prefab, new Vector3(-10000,0,0), Quaternion.identity, parent).GetComponent<Cake>();
+        comcake.transform.position = comcake.mainPlayer.position + pos;
+        comcake.canEat = canEat;
+        comcake.gameObject.SetActive(true);
+        return comcake;
+    }
+
+    private void Awake()
+    {     
+        skAnim = transform.GetComponentInChildren<SkeletonAnimation>();
+        // The second child, when present, is the circle effect. Cakes with one child or fewer have
+        // none.
+        if (transform.childCount > 1)
+        {
+            cirCleEff = transform.GetChild(1).gameObject;
+        }
+    }
+
+    void OnEnable()
+    {
+        if (cirCleEff != null)
+        { 
+            cirCleEff.SetActive(true);
+        }
+        // Eaten cakes come back to the pool shrunk, so scale is reset on every enable.
+        this.transform.localScale = Vector3.one;
+        if (skAnim != null)
+        { 
+            LuaCall.PlayAnimAppend(skAnim.transform, closeEyeAnim);
+        }
+    }
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (cirCleEff!=null)
+        {
+            cirCleEff.gameObject.SetActive(true);
+        }
+        // Only contact with mainPlayer while canEat counts. NotEat cakes just report EvtEat.
+        // Surprise hides at once. Others shrink into the player over 0.5 s, then return to the
+        // pool and send EvtAddBody after the EvtEat below.
+        if (canEat && collision.transform == mainPlayer)
+        {
+            if (cakeType == CakeType.NotEat || !canEat)
+            {
+                DDOLSingleton<EventMgr>.Instance.Send("EvtEat", Convert.ToInt32(cakeType));
+                return;
+            }
+
+            if (cakeType != CakeType.Surprise)
+            { 
+                transform.DOScale(0.1f, 0.5f);
+                transform.SetParent(collision.transform);
+
+                transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
+                {
+                    UnSpwanSelf();
+                    DDOLSingleton<EventMgr>.Instance.Send("EvtAddBody", Convert.ToInt32(cakeType));
+                });
+            }
+            else {
+                this.gameObject.SetActive(false);
+            }
+           
+            DDOLSingleton<EventMgr>.Instance.Send("EvtEat", Convert.ToInt32(cakeType));
+        }      
+    }
+    private void UnSpwanSelf()
+    {
+        // A negative disapearX marks a cake that is destroyed instead of pooled; Update also skips
+        // distance checks for it.
+        if (disapearX < 0)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        DDOLSingleton<ObjectPoolManager>.Instance.Unspawn(transform);
+        DDOLSingleton<EventMgr>.Instance.Send("EvtCakeRestore", this);
+    }
+    private void Escape(System.Object o)
+    {
+        if (!string.IsNullOrEmpty(walkAnim))
+        {
+            LuaCall.PlayAnimAppend(skAnim.transform, walkAnim, 0f, -1, null, true);
+        }
+       // The destination lies three times the player-to-cake offset beyond the cake.
+       var dist = transform.position + (transform.position - mainPlayer.position) * 3;
+      var distM= new Vector2(dist.x - transform.localPosition.x, dist.y - transform.localPosition.y);
+       var t= distM.magnitude/ escapeSpeed/5;
+        // escapeSpeed is the tween duration in seconds, so a larger value makes the escape slower.
+        transform.DOMove(dist, escapeSpeed).OnComplete(() =>
+        {
+            UnSpwanSelf();
+        });
+    }
+    private void OpenEye()
+    {
+        if (cirCleEff != null)
+        {
+            cirCleEff.SetActive(false);
+        }
+        Escape(null);
+    }
+    private void Update()
+    {
+        if (!gameObject.activeSelf)
+            return;
+
+        if (disapearX < 0)
+        {
+            return;
+        }
+        var dist = mainPlayer.position - transform.position;
+
+        // This is a squared distance, so the default escapeDistance of 9 triggers within 3 units.
+        var distM = dist.sqrMagnitude;
+        if (!canEat)
+        {
+            if (distM <= escapeDistance) // 距离危险接近逃跑
+            {
+              OpenEye();
+            }
+        }
+        // Cakes farther than disapearX or disapearY from the player on either axis are recycled.
+        if (Mathf.Abs(dist.x) > disapearX ||
+            Mathf.Abs(dist.y) > disapearY)
+        {
+            UnSpwanSelf();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class LineAutoUpLayout : MonoBehaviour
+{
+    public Vector2 CellSize = new Vector2(360, 360);
+    private int PreCount;
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+        if (PreCount != transform.childCount)
+        {
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                var tmp = transform.GetChild(i);
+                tmp.DOLocalMove(new Vector3(-CellSize.x/2,-i*CellSize.y - CellSize.y/2),0.3f).OnComplete(()=>{
+
+                    var dragBhv = tmp.GetComponent<DragBhv>();
+                    if(dragBhv){
+                        dragBhv.RefreshPos();
+                    }
+                });
+            }
+            PreCount = transform.childCount;
+        }
+    }
+}

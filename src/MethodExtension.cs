@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// 方法拓展
+/// </summary>
+public static class MethodExtension
+{
+    /// <summary>
+    /// 获取或添加组建
+    /// </summary>
+    public static T GetOrAddComponent<T>(this GameObject go) where T : Component
+    {
+        T component = go.GetComponent<T>();
+        // The cast to object makes this a plain reference check that bypasses Unity's overloaded
+        // null comparison.
+        if (null == (object) component)
+        {
+            component = go.AddComponent<T>();
+        }
+
+        return component;
+    }
+
+    /// <summary>
+    /// 获取或添加组建
+    /// </summary>
+    public static T GetOrAddComponent<T>(this Transform transform) where T : Component
+    {
+        // Both overloads act on the GameObject that owns the given object.
+        return transform.gameObject.GetOrAddComponent<T>();
+    }
+
+    /// <summary>
+    /// 获取或添加组建
+    /// </summary>
+    public static T GetOrAddComponent<T>(this Component component) where T : Component
+    {
+        return component.gameObject.GetOrAddComponent<T>();
+    }
+}
