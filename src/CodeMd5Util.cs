@@ -1,6 +1,5 @@
 using System.Text;
 using System.Threading.Tasks;
-using SimpleJSON;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -58,11 +57,54 @@ public class HttpLoader : Singleton<HttpLoader>
         string tmpMd5 = String.Empty;
         Message msg = CreateMsg(task.Url);
         msg.Add("Status", HttpLoaderCode.Ok);
-        await Task.Run(() => { });
-        taskList.RemoveAt(0);
+        await Task.Run(() => _download(task, msg));
         task.Callback?.Invoke(msg);
+        taskList.RemoveAt(0);
 
         _asyncLoadFromNet();
+    }
+
+    static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+
+    /// <summary>
+    /// Runs on a worker thread. A failed download, a wrong md5 or a failed save only sets its code
+    /// in msg; the file at SavePath is written whole (through a temporary file) or not at all.
+    /// </summary>
+    static void _download(HttpLoadTask task, Message msg)
+    {
+        byte[] content;
+        try
+        {
+            content = client.GetByteArrayAsync(task.Url).GetAwaiter().GetResult();
+        }
+        catch (Exception)
+        {
+            msg["Status"] = HttpLoaderCode.NetError;
+            return;
+        }
+
+        if (!string.IsNullOrEmpty(task.RemoteMd5) && !string.Equals(_mdContent(content), task.RemoteMd5, StringComparison.OrdinalIgnoreCase))
+        {
+            msg["Status"] = HttpLoaderCode.Md5Error;
+            return;
+        }
+
+        msg["Content"] = Encoding.UTF8.GetString(content);
+        if (string.IsNullOrEmpty(task.SavePath))
+            return;
+        string tmp = task.SavePath + ".tmp";
+        try
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(task.SavePath)));
+            File.WriteAllBytes(tmp, content);
+            File.Move(tmp, task.SavePath, true);
+        }
+        catch (Exception)
+        {
+            if (File.Exists(tmp))
+                File.Delete(tmp);
+            msg["Status"] = HttpLoaderCode.SaveError;
+        }
     }
 
     /// <summary>

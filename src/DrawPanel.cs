@@ -3,7 +3,6 @@ using UnityEngine;
 using XLua;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityConstant;
 using DG.Tweening.Core;
 [LuaCallCSharp(GenFlag.No)]
 public class DrawPanel : MonoBehaviour

@@ -3,7 +3,7 @@ using System.Text;
 using UnityEngine;
 
 
-[XLua.LuaCallCSharp(GenFlag.No)]
+[XLua.LuaCallCSharp(XLua.GenFlag.No)]
 public class LuaGlobal : MonoBehaviour
 {
     XLua.LuaEnv luaenv;

@@ -24,9 +24,9 @@ public class MoveTarget : MonoBehaviour {
 
 	public void OnMoveEvt(EvtParam param){
 		if (reverse) {
-			transform.position -= param.data;
+			transform.position -= (Vector3)param.data;
 		} else {
-			transform.position += param.data;
+			transform.position += (Vector3)param.data;
 		}
 	}
 }

@@ -84,7 +84,7 @@ public class ScribbleDrawBhv : MonoBehaviour {
         CurWayPoint = wayPoint;
         StartDragCallBack?.Invoke(CurPonitId);
         if (FingerTip != null && wayPoint != null) {
-            DoTw.DoMove(FingerTip, wayPoint.position, 0.2f);
+            DoTw.DoMove(FingerTip, wayPoint.position, 0.2f, null);
         }
         if (DrawMode == DrawModeType.Scribble) {
             painter.Drawing(pos, GetCamera(), painter.renderTexture2, false, false);

@@ -157,7 +157,7 @@ public class Snake : MonoBehaviour {
     public void OnAngleChange(EvtParam param){
 		// The angle is measured from down because Forward is -up, so the head faces the joystick
 		// direction.
-		float angle = Vector3.SignedAngle (Vector3.down, param.data, Vector3.forward);
+		float angle = Vector3.SignedAngle (Vector3.down, (Vector3)param.data, Vector3.forward);
 		tempAngle.Set (0, 0, angle);
 		headBody.SetRotation (tempAngle);
     }

@@ -335,7 +335,7 @@ public class UiMgr : MonoBehaviour
         lastTipTimestamp = Time.time;
        TipsMsg msg= tipMsgQueue.Dequeue() as TipsMsg;
         // Each tip is a clone of the Sample child, created under the same parent.
-        GameObject go = LuaCall.Clone(TipSample,TipSample.parent);
+        GameObject go = LuaCall.Clone(TipSample,TipSample.parent).gameObject;
         go.GetOrAddComponent<UiTip>().SetHintContent(msg.msg, msg.time, onHintMessageEnd);
         isTipMsgShowing = true;
     }
