@@ -41,6 +41,8 @@ namespace UnityEngine
             Input.mouse = Vector3.zero;
             for (int i = 0; i < 3; i++) Input.held[i] = Input.down[i] = Input.up[i] = prevHeld[i] = false;
             Input.touchList = new Touch[0];
+            GUI.HostClick = null;
+            RenderTexture.active = null;
         }
 
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }

@@ -37,11 +37,26 @@ namespace UnityEngine
                 foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), false))
                     if (g.GetComponent(r.m_Type0) == null) AddComponent(g, r.m_Type0, messages);
             var c = (Component)Activator.CreateInstance(type, true);
+            Defaults(c);
             c.go = g;
             g.components.Add(c);
             all.Add(c);
             if (messages && g.activeInHierarchy) Awake(c);
             return c;
+        }
+
+        // As the engine's serializer does for a new script: null serialized arrays, lists and events start empty.
+        static void Defaults(Component c)
+        {
+            for (var t = c.GetType(); t.Assembly != stubs; t = t.BaseType)
+                foreach (var f in t.GetFields(Own))
+                {
+                    var ft = f.FieldType;
+                    if (f.IsInitOnly || f.GetValue(c) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (typeof(Events.UnityEventBase).IsAssignableFrom(ft) || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                }
         }
 
         static RectTransform ToRect(GameObject g)

@@ -105,9 +105,10 @@ namespace UnityEngine
             useLayerMask = true;
         }
 
-        internal bool Accepts(Collider2D c)
+        // Without useTriggers, contacts involving a trigger (either collider) are left out.
+        internal bool Accepts(Collider2D self, Collider2D c)
         {
-            return (useTriggers || !c.isTrigger) && (!useLayerMask || (layerMask & (1 << c.gameObject.layer)) != 0);
+            return (useTriggers || !(self.isTrigger || c.isTrigger)) && (!useLayerMask || (layerMask & (1 << c.gameObject.layer)) != 0);
         }
     }
 
@@ -140,7 +141,7 @@ namespace UnityEngine
             }
             foreach (var c in FindObjectsOfType<Collider2D>())
             {
-                if (n < results.Length && c != this && c.enabled && contactFilter.Accepts(c) && Overlaps(c))
+                if (n < results.Length && c != this && c.enabled && contactFilter.Accepts(this, c) && Overlaps(c))
                 {
                     results[n++] = c;
                 }

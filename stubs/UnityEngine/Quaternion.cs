@@ -73,7 +73,7 @@ namespace UnityEngine
             {
                 a += 360f;
             }
-            return a >= 360f ? 0f : a;
+            return a >= 360f ? 0f : a + 0f;
         }
 
         public Quaternion normalized

@@ -153,9 +153,3 @@ namespace UnityEngine.UI
         public abstract void ModifyMesh(VertexHelper vh);
     }
 }
-
-namespace UnityEngine.UIElements
-{
-    // src/LineAutoUpLayout.cs imports this namespace without using any of its types; this keeps the namespace known.
-    sealed class NamespaceMarker { }
-}
