@@ -85,6 +85,6 @@ public class AlphaChanger : MonoBehaviour
         }
 
         mT = to;
-        speed = (to - from) / time;
+        speed = Mathf.Abs(to - from) / time;
     }
 }

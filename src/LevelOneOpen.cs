@@ -54,7 +54,7 @@ public class LevelOneOpen : MonoBehaviour
             float monkeyJumpTime = 0.6f;
             Sequence s = climMonkey.transform.DOJump(targetPos.position - handOffsetL, 1, 1, monkeyJumpTime).Insert(0f, climMonkey.transform.DORotate(Vector3.one, monkeyJumpTime, RotateMode.Fast));
             climMonkey.AnimationState.SetAnimation(0, (i & 1) != 1 ? "climb1" : "climb2", false);
-            while (!s.IsComplete())
+            while (s.IsActive() && !s.IsComplete())
             {
                 yield return null;
             }

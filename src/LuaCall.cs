@@ -1077,7 +1077,7 @@ public static class LuaCall
             Debug.Log("SetSprFromMgr Has No SceneResMgr Component");
             return;
         }
-        if (id > texs.sprList.Count)
+        if (id >= texs.sprList.Count)
         {
             Debug.Log("SetSprFromMgr sprList out of range");
             return;

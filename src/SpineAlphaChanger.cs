@@ -38,6 +38,6 @@ public class SpineAlphaChanger : MonoBehaviour
         changing = true;
         sa.skeleton.A = from;
         mT = to;
-        speed = (to - from) / time;
+        speed = Mathf.Abs(to - from) / time;
     }
 }

@@ -335,5 +335,11 @@ namespace DG.Tweening
         {
             return t != null && t.active && t.complete;
         }
+
+        // True until the tween is killed.
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.active;
+        }
     }
 }

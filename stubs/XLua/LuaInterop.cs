@@ -90,7 +90,16 @@ namespace XLua
 
             public string Name => inner.Name;
             public Type Type => inner.Type;
-            public DynValue Index(Script script, object obj, DynValue index, bool isDirectIndexing) => inner.Index(script, obj, index, isDirectIndexing);
+            // As xLua's class indexer does, a static member the type lacks is looked up on its base types.
+            public DynValue Index(Script script, object obj, DynValue index, bool isDirectIndexing)
+            {
+                DynValue v = inner.Index(script, obj, index, isDirectIndexing);
+                for (Type b = inner.Type.BaseType; v == null && obj == null && b != null && b != typeof(object); b = b.BaseType)
+                {
+                    v = UserData.RegisterType(b)?.Index(script, null, index, isDirectIndexing);
+                }
+                return v;
+            }
             public bool SetIndex(Script script, object obj, DynValue index, DynValue value, bool isDirectIndexing) => inner.SetIndex(script, obj, index, value, isDirectIndexing);
             public string AsString(object obj) => inner.AsString(obj);
             public bool IsTypeCompatible(Type type, object obj) => inner.IsTypeCompatible(type, obj);
