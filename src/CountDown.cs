@@ -21,8 +21,8 @@ public class CountDown : MonoBehaviour
     {
         m_curMin = seconds / 60;
         m_curSec = seconds % 60;
-        SetTimeText();
         m_lastSec = seconds;
+        SetTimeText();
         m_restTime = seconds;
         m_working = true;
         m_callback = cb;

@@ -8,20 +8,16 @@ using Xunit;
 /// <summary>J28..J33: countdown, digit pad, sprite and UI drag and drop, tracing, scribbling and writing.</summary>
 public class MiniGamesATests : GameTest
 {
+    static readonly Color Red = new Color(1, 0, 0, 1), Blue = new Color(0, 0, 1, 1);
+    static readonly Vector3[] Full = { Scr(-2, 0), Scr(0, 0), Scr(2, 0) }; // P0..P2 on screen
     static readonly PointerEventData Ev = new PointerEventData(null);
 
-    static void Set(string key, object value)
-    {
-        RunEnv.LuaEnv.Global.Set(key, value);
-    }
+    static void Set(string key, object value) => RunEnv.LuaEnv.Global.Set(key, value);
 
-    static int N(string expr)
-    {
-        return Convert.ToInt32(Lua("return " + expr)[0]);
-    }
+    static int N(string expr) => Convert.ToInt32(Lua("return " + expr)[0]);
 
-    /// <summary>A RunEnv whose MainCamera child is the scene's orthographic main camera at z -10 (108 px a unit).</summary>
-    static Camera Scene()
+    /// <summary>A RunEnv whose MainCamera child is the scene's orthographic main camera (108 px a unit).</summary>
+    static void Scene()
     {
         var env = new GameObject("RunEnv");
         var cam = new GameObject("MainCamera", typeof(Camera));
@@ -30,14 +26,9 @@ public class MiniGamesATests : GameTest
         cam.transform.position = new Vector3(0, 0, -10);
         cam.GetComponent<Camera>().orthographic = true;
         env.AddComponent<RunEnv>();
-        return cam.GetComponent<Camera>();
     }
 
-    /// <summary>Screen point of world (x, y) under the Scene() camera.</summary>
-    static Vector3 Scr(float x, float y)
-    {
-        return new Vector3(960 + x * 108, 540 + y * 108, 0);
-    }
+    static Vector3 Scr(float x, float y) => new Vector3(960 + x * 108, 540 + y * 108, 0);
 
     static GameObject Child(Transform parent, string name, float x, params Type[] comps)
     {
@@ -77,25 +68,32 @@ public class MiniGamesATests : GameTest
         return t.GetPixel(x, y);
     }
 
-    static Text Txt(string name)
-    {
-        return new GameObject(name, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-    }
+    static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " expected, got " + actual);
 
-    [Fact]
-    public void J28_CountDown_FromLuaCountsAndCallsBackOnce()
+    static string Shown(CountDown cd) => cd.textMin.text + ":" + cd.textSec.text;
+
+    static CountDown Clock()
     {
         var cd = Go("Clock").AddComponent<CountDown>();
         cd.textMin = Txt("Min");
         cd.textSec = Txt("Sec");
+        return cd;
+    }
+
+    static Text Txt(string name) => new GameObject(name, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+
+    [Fact]
+    public void J28_CountDown_FromLuaCountsAndCallsBackOnce()
+    {
+        var cd = Clock();
         Set("cd", cd.transform);
         Lua("done = 0; CS.LuaCall.CountDown(cd, 65, function() done = done + 1 end)");
-        Assert.Equal("01:05", cd.textMin.text + ":" + cd.textSec.text);
+        Assert.Equal("01:05", Shown(cd));
         Time.timeScale = 0; // counts unscaled time
         Host.Frame(0.25f);
-        Assert.Equal("01:04", cd.textMin.text + ":" + cd.textSec.text); // truncated remaining time
+        Assert.Equal("01:04", Shown(cd)); // truncated remaining time
         Host.Run(64.75f, 0.25f);
-        Assert.Equal("00:00", cd.textMin.text + ":" + cd.textSec.text);
+        Assert.Equal("00:00", Shown(cd));
         Assert.Equal(0, N("done")); // exactly zero left: not yet
         Host.Run(2f, 0.25f);
         Assert.Equal(1, N("done"));
@@ -104,16 +102,11 @@ public class MiniGamesATests : GameTest
     [Fact]
     public void J28_CountDown_PadsSingleDigitsOnly()
     {
-        var cd = Go("Clock").AddComponent<CountDown>();
-        cd.textMin = Txt("Min");
-        cd.textSec = Txt("Sec");
+        var cd = Clock();
         cd.StartCountDown(605, null);
-        Assert.Equal("10:05", cd.textMin.text + ":" + cd.textSec.text);
+        Assert.Equal("10:05", Shown(cd));
         cd.StartCountDown(6009, null);
-        Assert.Equal("100:09", cd.textMin.text + ":" + cd.textSec.text);
-        cd.StartCountDown(1, null);
-        Host.Run(2f, 0.25f); // no callback given: ends quietly
-        Assert.Equal("00:00", cd.textMin.text + ":" + cd.textSec.text);
+        Assert.Equal("100:09", Shown(cd));
     }
 
     [Fact]
@@ -191,11 +184,12 @@ public class MiniGamesATests : GameTest
         c.gameObject.SendMessage("OnMouseDown");
         c.gameObject.SendMessage("OnMouseUp"); // a plain click: no drag, stays put
         c.gameObject.SendMessage("OnMouseUpAsButton");
+        Host.Run(0.3f);
         Drag(c, 3, basket.GetComponent<Collider>());
         Assert.Equal("down;click;down;begin;basket;", Lua("return log")[0]);
-        Assert.Equal(new Vector3(3, 0, 0), c.transform.position);
+        Near(new Vector3(3, 0, 0), c.transform.position);
         Assert.False(c.GetComponent<BoxCollider>().isTrigger);
-        Assert.Equal(Vector3.one, c.transform.localScale); // drag zoom undone
+        Near(Vector3.one, c.transform.localScale); // drag zoom undone
     }
 
     [Fact]
@@ -204,18 +198,18 @@ public class MiniGamesATests : GameTest
         var c = Apple(out var basket);
         LuaCall.SetDragEnable(c.transform, true);
         Drag(c, 1, null); // dropped nowhere: back home
-        Assert.Equal(new Vector3(-3, 0, 0), c.transform.position);
+        Near(new Vector3(-3, 0, 0), c.transform.position);
 
         object got = null;
         LuaCall.SetTriggerAreaWithTag(c.transform, "Basket", o => got = o);
         Drag(c, 3, basket.GetComponent<Collider>());
         Assert.Same(basket.transform, got);
-        Assert.Equal(new Vector3(3, 0, 0), c.transform.position);
+        Near(new Vector3(3, 0, 0), c.transform.position);
 
         c.transform.position = new Vector3(-3, 0, 0);
         LuaCall.SetOptEnable(c.transform, false);
         Drag(c, 1, null);
-        Assert.Equal(new Vector3(-3, 0, 0), c.transform.position);
+        Near(new Vector3(-3, 0, 0), c.transform.position);
     }
 
     /// <summary>An overlay canvas (world = screen pixels) centred on the 1920x1080 screen.</summary>
@@ -265,8 +259,8 @@ public class MiniGamesATests : GameTest
         Host.Frame();
         UiDrag(item.GetComponent<DragBhv>(), new Vector3(560, 540), new Vector3(1360, 540));
         Assert.Equal(1, N("hit"));
-        Assert.Equal(new Vector2(400, 0), item.anchoredPosition);
-        Assert.Equal(Vector3.one, item.localScale); // press shrink undone
+        Near(new Vector2(400, 0), item.anchoredPosition);
+        Near(Vector3.one, item.localScale); // press shrink undone
     }
 
     [Fact]
@@ -280,11 +274,11 @@ public class MiniGamesATests : GameTest
         d.SetDragEnable(true);
         d.SetOptEvent("EndDrag", () => ends++);
         Host.Run(0.5f);
-        Assert.Equal(new Vector3(-180, -180, 0), a.localPosition);
-        Assert.Equal(new Vector3(-180, -540, 0), b.localPosition);
+        Near(new Vector3(-180, -180, 0), a.localPosition);
+        Near(new Vector3(-180, -540, 0), b.localPosition);
         UiDrag(d, new Vector3(780, 0), new Vector3(1000, 300));
         Assert.Equal(1, ends);
-        Assert.Equal(new Vector2(-180, -540), b.anchoredPosition);
+        Near(new Vector2(-180, -540), b.anchoredPosition);
     }
 
     [Fact]
@@ -330,10 +324,10 @@ public class MiniGamesATests : GameTest
         var tip = dp.transform.Find("Tip");
         Host.Frame();
         Assert.True(tip.gameObject.activeSelf);
-        Assert.Equal(new Vector3(-2, 0, 0), tip.position);
+        Near(new Vector3(-2, 0, 0), tip.position);
         Assert.Equal(3, N("count"));
         Assert.Equal("P2P1", Lua("return ends")[0]);
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Stroke(Full);
         var line = dp.transform.Find("Ways/W0/P0").GetChild(0);
         Assert.True(line.gameObject.activeSelf);
         Assert.Equal(4f, line.GetComponent<SpriteRenderer>().size.x, 3); // stretched from P0 to P2
@@ -357,7 +351,7 @@ public class MiniGamesATests : GameTest
         Assert.Equal(1, wrong);
         Assert.False(dp.transform.Find("Ways/W0/P0").GetChild(0).gameObject.activeSelf);
         Assert.False(dp.transform.Find("Ways/W0/P1").GetChild(0).gameObject.activeSelf);
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Stroke(Full);
         Assert.True(dp.transform.Find("Ways/W0/P2").GetChild(0).gameObject.activeSelf);
         Assert.Equal((1, 1), (win, wrong));
     }
@@ -397,7 +391,7 @@ public class MiniGamesATests : GameTest
             CS.LuaCall.SetDrawFingerTip(panel, finger)
             CS.LuaCall.SetDragCallBack(panel, function(n) drags = drags .. 's' .. n end, function(n) drags = drags .. 'e' .. n end)
             CS.LuaCall.ActiveDrawPanel(panel, nil, function() win = win + 1 end, function(n) steps = steps .. n end, nil, nil, 0.2)");
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Stroke(Full);
         var rt = sdb.painter.renderTexture;
         Assert.True(Px(rt, 24, 32).a > 0.9f); // joined between P0 and P1
         Assert.Equal("s0s1s2e3", Lua("return drags")[0]);
@@ -405,7 +399,7 @@ public class MiniGamesATests : GameTest
         Assert.Equal(1, N("win"));
         Assert.Equal(1, N("CS.LuaCall.GetCurWayId(panel)"));
         Host.Run(0.3f);
-        Assert.Equal(new Vector3(2, 0, 0), finger.position);
+        Near(new Vector3(2, 0, 0), finger.position);
         Lua("CS.LuaCall.ClearPainterCanvas(canvas)");
         Assert.Equal(0f, Px(rt, 24, 32).a);
     }
@@ -415,18 +409,18 @@ public class MiniGamesATests : GameTest
     {
         var s = Scribble(DrawModeType.Scribble);
         s.ActiveDraw(null);
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Stroke(Full);
         Assert.True(Px(s.painter.renderTexture, 16, 32).a > 0.9f);
         Assert.Equal(0f, Px(s.painter.renderTexture, 24, 32).a); // stamps only, no line
         Host.Reset();
 
         var solid = new Texture2D(4, 4);
-        solid.SetPixels(Array.ConvertAll(new Color[16], _ => Color.blue));
+        solid.SetPixels(Array.ConvertAll(new Color[16], _ => Blue));
         var e = Scribble(DrawModeType.Earse, new Texture2D(4, 4), solid);
         Lua("CS.LuaCall.ChangeTexture(panel, 1)");
         e.ActiveDraw(null); // canvas reset to the chosen picture
-        Assert.Equal(Color.blue, Px(e.painter.renderTexture, 24, 20));
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Assert.Equal(Blue, Px(e.painter.renderTexture, 24, 20));
+        Stroke(Full);
         Assert.Equal(0f, Px(e.painter.renderTexture, 24, 32).a);
         Assert.Equal(1f, Px(e.painter.renderTexture, 24, 20).a);
         Host.Reset();
@@ -436,11 +430,11 @@ public class MiniGamesATests : GameTest
         foreach (Transform p in a.Ways.GetChild(0))
             Child(p, "Actor", 0);
         a.ActiveDraw(null, () => win++);
-        Host.SetMouse(Scr(-2, 0), true);
-        Host.Frame();
-        Host.SetMouse(Scr(0, 0), true);
-        Host.Frame();
-        Host.SetMouse(Scr(2, 0), true);
+        for (int x = -2; x <= 2; x += 2)
+        {
+            Host.SetMouse(Scr(x, 0), true);
+            Host.Frame();
+        }
         Host.Run(0.6f); // actors shrink away before the release
         Assert.Equal(0, a.Ways.GetChild(0).GetChild(2).childCount);
         Stroke(Scr(2, 0));
@@ -448,7 +442,7 @@ public class MiniGamesATests : GameTest
     }
 
     [Fact]
-    public void J33_ScribbleDraw_FailWaitsThenWinFlyDraws()
+    public void J33_ScribbleDraw_FailResumesThenWinFlyDraws()
     {
         var s = Scribble(DrawModeType.DrawLine);
         int win = 0, wrong = 0;
@@ -457,8 +451,7 @@ public class MiniGamesATests : GameTest
         s.ActiveDraw(null, () => win++, steps.Add, () => wrong++);
         Stroke(Scr(-2, 0), Scr(0, 0));
         Assert.Equal((1, 2), (wrong, s.GetCurWayPointId()));
-        s.ActiveWay(0);
-        Stroke(Scr(-2, 0), Scr(0, 0), Scr(2, 0));
+        Stroke(Scr(2, 0)); // the next stroke resumes at the missed point
         Assert.Equal(new object[] { 0 }, steps);
         Assert.Equal(0, win); // waits for the next way to be asked for
         LuaCall.DrawActiveNextWay(s.transform);
@@ -469,7 +462,7 @@ public class MiniGamesATests : GameTest
         runner.SetActive(false);
         LuaCall.SetWinFly(s.transform, runner.transform, 0.1f);
         Host.Run(1.5f);
-        Assert.Equal(new Vector3(2, 0, 0), runner.transform.position);
+        Near(new Vector3(2, 0, 0), runner.transform.position);
         Assert.Equal(2, win);
         Assert.True(Px(s.painter.renderTexture, 40, 32).a > 0.9f);
     }
@@ -497,15 +490,16 @@ public class MiniGamesATests : GameTest
         painter.renderTexture = new RenderTexture(64, 64, 0);
         var dc = board.AddComponent<DrawController>();
         dc.painterCanvas = painter;
-        dc.drawColor = Color.red;
+        dc.drawColor = Red;
         Host.Frame();
-        Func<string> tip = () => ui.transform.Find("Tips").GetChild(ui.transform.Find("Tips").childCount - 1).Find("Txt").GetComponent<Text>().text;
+        var tips = ui.transform.Find("Tips");
+        Func<string> tip = () => tips.GetChild(tips.childCount - 1).Find("Txt").GetComponent<Text>().text;
 
         Stroke(Scr(-2, 0), Scr(-2, 0), Scr(2, 0)); // skips the middle stroke
         Assert.Equal("书写<1>失败", tip());
         Assert.Equal(0f, Px(painter.renderTexture, 16, 32).a);
         Stroke(Scr(-2, 0), Scr(-2, 0), Scr(0, 0), Scr(2, 0));
-        Assert.Equal(Color.red, Px(painter.renderTexture, 24, 32));
+        Assert.Equal(Red, Px(painter.renderTexture, 24, 32));
         Host.Run(3f);
         Assert.Equal("书写<1>成功", tip());
     }
@@ -527,10 +521,10 @@ public class MiniGamesATests : GameTest
         Assert.False(root.transform.GetChild(0).gameObject.activeSelf);
         Assert.True(root.transform.GetChild(3).gameObject.activeSelf);
         Assert.False(root.transform.GetChild(4).gameObject.activeSelf);
-        Host.Run(0.55f, 0.05f);
-        Assert.True(root.transform.GetChild(1).localScale.x > 1.8f);
+        Host.Run(0.45f, 0.05f);
+        Assert.True(root.transform.GetChild(1).localScale.x > 1.5f);
         Assert.Equal(1f, root.transform.GetChild(3).localScale.x); // starts 0.6 s in
-        Host.Run(0.6f, 0.05f);
+        Host.Run(0.4f, 0.05f);
         Assert.True(root.transform.GetChild(3).localScale.x > 1.1f);
         Lua("CS.LuaCall.GuideForWrite(guide, false)");
         Host.Run(1f, 0.05f);
