@@ -18,7 +18,6 @@ namespace UnityEngine
         public static string dataPath { get { return Dir("Data"); } }
         public static string streamingAssetsPath { get { return Dir("Data/StreamingAssets"); } }
         public static string persistentDataPath { get { return Dir("persistent"); } }
-        public static string temporaryCachePath { get { return Dir("cache"); } }
         public static void OpenURL(string url) { Host.Urls.Add(url); }
         public static void Quit() { Host.QuitRequested = true; }
         public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
@@ -69,8 +68,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { var v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v); }
         public static float GetFloat(string key, float defaultValue = 0f) { var v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s") ?? defaultValue; }
-        public static bool HasKey(string key) { return Prefs().ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Prefs().Remove(key)) Save(); }
 
         public static void Save()
         {

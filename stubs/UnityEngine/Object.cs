@@ -14,7 +14,6 @@ namespace UnityEngine
         internal void Renumber() { instanceId = ++nextId; objName = ""; }
 
         public virtual string name { get { return objName; } set { objName = value ?? ""; } }
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object o) { return o is Object ob ? ReferenceEquals(ob, this) : o == null && destroyed; }
         public override int GetHashCode() { return instanceId; }
@@ -41,7 +40,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Lifecycle.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Lifecycle.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Lifecycle.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { Lifecycle.Keep(target); }
 
         public static T FindObjectOfType<T>() where T : Object { var l = Lifecycle.FindAll(typeof(T)); return l.Count > 0 ? (T)l[0] : null; }

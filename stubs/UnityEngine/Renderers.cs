@@ -94,15 +94,6 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
 
-        public int positionCount
-        {
-            get { return points.Count; }
-            set
-            {
-                while (points.Count > value) points.RemoveAt(points.Count - 1);
-                while (points.Count < value) points.Add(Vector3.zero);
-            }
-        }
 
         public void SetPosition(int index, Vector3 position)
         {

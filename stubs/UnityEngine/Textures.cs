@@ -134,14 +134,4 @@ namespace UnityEngine
             Blit(source, dest);
         }
     }
-
-    public static class GL
-    {
-        // Clears RenderTexture.active to the colour.
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f)
-        {
-            var rt = RenderTexture.active;
-            if (clearColor && rt != null) Array.Fill(rt.px, backgroundColor);
-        }
-    }
 }
