@@ -272,15 +272,6 @@ public class AnimationEffectsTests : GameTest
         return t;
     }
 
-    static Camera Cam()
-    {
-        var c = Go("Cam", typeof(Camera)).GetComponent<Camera>();
-        c.orthographic = true;
-        c.tag = "MainCamera";
-        c.transform.position = new Vector3(0, 0, -10);
-        return c;
-    }
-
     static void Near(Vector3 want, Vector3 got, float tol = 0.01f)
     {
         Assert.True((want - got).magnitude < tol, "expected " + want + ", got " + got);

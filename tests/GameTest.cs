@@ -37,6 +37,19 @@ public abstract class GameTest : IDisposable
         return new GameObject(name, components);
     }
 
+    /// <summary>
+    /// The main camera of a 2D scene: orthographic, size 5, at z -10 on 1920x1080, so world (x, y)
+    /// is screen (960 + 108x, 540 + 108y).
+    /// </summary>
+    protected static Camera Cam()
+    {
+        var c = Go("Main Camera", typeof(Camera)).GetComponent<Camera>();
+        c.tag = "MainCamera";
+        c.transform.position = new Vector3(0, 0, -10);
+        c.orthographic = true;
+        return c;
+    }
+
     protected static bool Logged(string part)
     {
         return Host.Logs.Exists(l => l.Contains(part));

@@ -24,16 +24,6 @@ public class MiniGamesBTests : GameTest
 
     static Vector3 V(float x, float y, float z = 0) => new Vector3(x, y, z);
 
-    // Orthographic, size 5, at z -10 on 1920x1080: 108 pixels a unit (Scr).
-    static Camera Cam()
-    {
-        var c = Go("Main Camera", typeof(Camera)).GetComponent<Camera>();
-        c.tag = "MainCamera";
-        c.transform.position = V(0, 0, -10);
-        c.orthographic = true;
-        return c;
-    }
-
     static Vector3 Scr(float x, float y) => V(960 + x * 108, 540 + y * 108);
 
     static GameObject At(GameObject g, float x, float y, float z = 0)

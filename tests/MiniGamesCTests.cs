@@ -35,16 +35,6 @@ public class MiniGamesCTests : GameTest
         cleanup.Add(() => Messenger.RemoveListener(key, h));
     }
 
-    // An orthographic main camera at z -10: world (x, y) is screen (960 + 108x, 540 + 108y).
-    static Camera Cam()
-    {
-        var c = Go("Cam", typeof(Camera)).GetComponent<Camera>();
-        c.orthographic = true;
-        c.tag = "MainCamera";
-        c.transform.position = new Vector3(0, 0, -10);
-        return c;
-    }
-
     static Vector3 Scr(float x, float y)
     {
         return new Vector3(960 + 108 * x, 540 + 108 * y);
