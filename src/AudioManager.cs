@@ -12,7 +12,6 @@ public class AudioManager : DDOLSingleton<AudioManager>
     {
         public string key;
         public AudioSource source;
-        public bool loop;
         public UnityAction act;
     }
 
@@ -88,7 +87,7 @@ public class AudioManager : DDOLSingleton<AudioManager>
         source.loop = loop;
         source.volume = data.Volume / 100f * volume;
         source.Play();
-        effects.Add(new Effect { key = pack + name, source = source, loop = loop, act = act });
+        effects.Add(new Effect { key = pack + name, source = source, act = act });
     }
 
     public void StopSoundEff(string key)
@@ -115,7 +114,7 @@ public class AudioManager : DDOLSingleton<AudioManager>
     {
         foreach (var e in effects.ToArray())
         {
-            if (effects.Contains(e) && !e.loop && !e.source.isPlaying)
+            if (effects.Contains(e) && !e.source.loop && !e.source.isPlaying)
             {
                 Release(e);
                 e.act?.Invoke();

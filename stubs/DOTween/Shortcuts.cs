@@ -210,12 +210,7 @@ namespace DG.Tweening
             return a + (b - a) * k;
         }
 
-        public static Tweener DOColor(this Image target, Color endValue, float duration)
-        {
-            return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, Lc);
-        }
-
-        public static Tweener DOColor(this Text target, Color endValue, float duration)
+        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
             return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, Lc);
         }
