@@ -33,5 +33,7 @@ public class BackgroundAutoAdapt : MonoBehaviour
 		if ((rect == null)) {
 			return;
 		}
+		Vector2 cover = Vector2.Scale (rect.rect.size, rect.lossyScale);
+		this.transform.localScale *= Mathf.Max (cover.x / size.x, cover.y / size.y);
 	}
 }

@@ -99,7 +99,7 @@ public static class DoTw
         var fad = trans.GetComponent<FadeModel>();
         if(fad!=null)
         {
-            fad.DoFade(start,end,time);
+            fad.DoFade(start,end,time,act);
         }
         return null;
         
@@ -250,7 +250,7 @@ public static class DoTw
     {
         Vector2 viewportPosition = Camera.main.WorldToScreenPoint(worldPos);
     
-        return new Vector2();
+        return viewportPosition;
     }
 
     public static void DoFinger(Transform finger,Transform startp,Transform endp,Object cam,Vector2 off)

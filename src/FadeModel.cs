@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 
 /// <summary>
 /// Fades the material alpha of every renderer under the object, frame by frame.
@@ -10,15 +11,19 @@ public class FadeModel : MonoBehaviour
     private float duration;
     private float elapsed;
     private bool fading;
+    private UnityAction done;
 
-    public void DoFade(float start, float end, float time)
+    public void DoFade(float start, float end, float time, UnityAction act = null)
     {
+        done = act;
         from = start;
         to = end;
         duration = time;
         elapsed = 0;
         fading = time > 0;
         SetAlpha(fading ? start : end);
+        if (!fading)
+            act?.Invoke();
     }
 
     void Update()
@@ -28,6 +33,8 @@ public class FadeModel : MonoBehaviour
         elapsed += Time.deltaTime;
         fading = elapsed < duration;
         SetAlpha(fading ? Mathf.Lerp(from, to, elapsed / duration) : to);
+        if (!fading)
+            done?.Invoke();
     }
 
     private void SetAlpha(float alpha)

@@ -560,6 +560,11 @@ public static class LuaCall
         if(skeletonAnimation!=null)
         {
             var bon = skeletonAnimation.skeleton.FindBone(name);
+            if(bon != null && obj != null)
+            {
+                obj.SetParent(spine, false);
+                obj.localPosition = new Vector3(bon.WorldX, bon.WorldY, 0);
+            }
         }
     }
 
@@ -1022,7 +1027,7 @@ public static class LuaCall
                     {
                         adata.act(target, trans);
                     }
-                    PlayLuaAnimOne(trans,null);
+                    PlayLuaAnimOne(trans,target);
                 });
             });
         }

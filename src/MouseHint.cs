@@ -38,6 +38,8 @@ public class MouseHint : MonoBehaviour
                     // still rewind it.
                     DownUpAct.SetAutoKill(false);
                 }
+                else
+                    DownUpAct.PlayForward();
             }
             else
             {

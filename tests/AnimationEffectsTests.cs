@@ -89,7 +89,10 @@ public class AnimationEffectsTests : GameTest
         var cloth = new Texture2D(4, 4) { name = "cloth" };
         res.texList = new List<Texture2D> { cloth };
         var sk = hero.GetComponent<SkeletonAnimation>();
-        Globals(("hero", hero.transform), ("pal", pal.transform), ("res", res.transform), ("prop", Go("Prop").transform));
+        sk.skeleton.FindBone("root").WorldY = 2;
+        var prop = Go("Prop").transform;
+        var stray = Go("Stray").transform;
+        Globals(("hero", hero.transform), ("pal", pal.transform), ("res", res.transform), ("prop", prop), ("stray", stray));
         var state = Lua(@"local L = CS.LuaCall
             j22 = {}
             L.PlayAnim(hero, 'a', false, function() j22[#j22 + 1] = 'played' end)
@@ -98,7 +101,9 @@ public class AnimationEffectsTests : GameTest
             L.SetSlotShow(hero, 'hat', false)
             L.SetSkin(hero, 'red')
             L.AddObj2Bone(hero, prop, 'root')
+            L.AddObj2Bone(hero, stray, 'nope')
             L.PlayLuaAnimAppend(pal, 'b', 0, 1, function(tar, t) j22[#j22 + 1] = tar.n .. ' ' .. t.name end, { n = 'lua' })
+            L.PlayLuaAnimAppend(pal, 'b', 0.3, 1, function(tar) j22[#j22 + 1] = tar.n end)
             return L.GetAnimState(hero)")[0];
         Assert.Same(sk.AnimationState, state);
         Assert.Equal("a", Playing(hero));
@@ -108,6 +113,9 @@ public class AnimationEffectsTests : GameTest
         Assert.Equal(0f, sk.skeleton.FindSlot("hat").A);
         Assert.Equal("red", sk.skeleton.Skin.Name);
         Assert.Same(sk.skeleton.Data.FindSkin("red").GetAttachment(0, "leg"), sk.skeleton.FindSlot("Lleg").Attachment);
+        Assert.Same(hero.transform, prop.parent);
+        Assert.Equal(new Vector3(0, 2, 0), prop.localPosition);
+        Assert.Null(stray.parent);
 
         Lua("CS.LuaCall.ChangeSpineSkin(hero, 'default'); CS.LuaCall.SetSlotSkin(hero, 'Lleg', res, 0)");
         Assert.Equal("default", sk.skeleton.Skin.Name);
@@ -117,6 +125,8 @@ public class AnimationEffectsTests : GameTest
         Assert.Equal(new object[] { "lua Pal" }, Lua("return table.unpack(j22)"));
         Host.Run(0.2f);
         Assert.Equal(new object[] { "lua Pal", "played" }, Lua("return table.unpack(j22)"));
+        Host.Run(0.3f); // the second append's callback still gets the first one's target
+        Assert.Equal(new object[] { "lua Pal", "played", "lua" }, Lua("return table.unpack(j22)"));
     }
 
     // J22: loop > 0 plays that many times (callback after each), loop < 0 loops, isReset false queues,
@@ -341,14 +351,14 @@ public class AnimationEffectsTests : GameTest
         {
             Assert.NotNull(DoTw.DoFade(t.transform, 1, 0, 1, () => n++));
         }
-        Assert.Null(DoTw.DoFade(model, 1, 0, 1));
+        Assert.Null(DoTw.DoFade(model, 1, 0, 1, () => n++));
         Assert.Null(DoTw.DoFade(T("Nothing"), 1, 0, 1));
         Host.Run(0.5f);
         Assert.InRange(cg.alpha, 0.9f, 0.97f); // InQuart
         Assert.InRange(sk.GetComponent<SkeletonAnimation>().skeleton.A, 0.2f, 0.3f); // OutQuad, the default
         Assert.InRange(mesh.material.color.a, 0.45f, 0.55f);
         Host.Run(0.55f);
-        Assert.Equal(5, n);
+        Assert.Equal(6, n);
         foreach (var a in new[] { cg.alpha, img.color.a, spr.color.a, txt.color.a, mesh.material.color.a })
         {
             Assert.Equal(0f, a);
@@ -449,6 +459,7 @@ public class AnimationEffectsTests : GameTest
         Assert.True(drawn && drawnLine != line && drawnLine.gameObject.activeSelf);
         Assert.Equal(60f, drawnLine.sizeDelta.y, 2);
         Assert.Equal(new Vector2(960, 540), DoTw.WorldToUGUIPosition((RectTransform)canvas, cam, Vector3.zero));
+        Assert.Equal(new Vector2(1176, 432), DoTw.World2UI(new Vector3(2, -1, 0)));
     }
 
     // J25: a director plays the animator clip (parameter set) and the Spine clip (object shown, animation set)
@@ -808,7 +819,8 @@ public class AnimationEffectsTests : GameTest
         Assert.Equal(0.05f, bhv.position.x, 3);
     }
 
-    // J27: MyGradient colours vertices by height; SSTexDraw shows one sprite, masks and hides them.
+    // J27: MyGradient colours vertices by height; SSTexDraw shows one sprite, masks and hides them;
+    // BackgroundAutoAdapt scales its sprite to cover the canvas.
     [Fact]
     public void J27_GradientAndTexDraw()
     {
@@ -840,5 +852,15 @@ public class AnimationEffectsTests : GameTest
         draw.DisableMask();
         draw.Hide();
         Assert.All(sprites, s => Assert.False(s.enabled || s.maskInteraction != SpriteMaskInteraction.None));
+
+        Env();
+        RunEnv.CanvasRect = (RectTransform)T("Canvas", 0, 0, null, typeof(RectTransform));
+        RunEnv.CanvasRect.sizeDelta = new Vector2(1920, 1080);
+        RunEnv.CanvasRect.localScale = Vector3.one * 0.01f;
+        var bg = T("Bg", 0, 0, null, typeof(SpriteRenderer), typeof(BackgroundAutoAdapt));
+        bg.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+        Host.Frame();
+        Host.Frame();
+        Assert.Equal(19.2f, bg.localScale.x, 3); // the wider side decides; once it covers, it stays
     }
 }

@@ -292,6 +292,12 @@ public class MiniGamesATests : GameTest
         Host.SetMouse(new Vector3(100, 100), true); // slides off
         Host.Run(0.2f);
         Assert.Equal(1f, hint.localScale.x, 3);
+        Host.SetMouse(new Vector3(960, 540), true); // and back: grows again
+        Host.Run(0.2f);
+        Assert.Equal(1.2f, hint.localScale.x, 3);
+        Host.SetMouse(new Vector3(960, 540), false);
+        Host.Run(0.2f);
+        Assert.Equal(1f, hint.localScale.x, 3);
         hint.GetComponent<MouseHint>().SetActive(false);
         Host.SetMouse(new Vector3(960, 540), true);
         Host.Run(0.2f);

@@ -306,11 +306,15 @@ namespace DG.Tweening
             t?.Kill(complete);
         }
 
-        public static void PlayBackwards(this Tween t)
+        public static void PlayBackwards(this Tween t) => Play(t, true);
+
+        public static void PlayForward(this Tween t) => Play(t, false);
+
+        static void Play(Tween t, bool backwards)
         {
             if (t == null || !t.active || t.parent != null)
                 return;
-            t.backwards = true;
+            t.backwards = backwards;
             t.playing = true;
         }
 

@@ -88,6 +88,9 @@ namespace Spine
     public class Bone
     {
         public BoneData Data { get; }
+        // Skeleton-space position; the host sets it (no pose is computed here).
+        public float WorldX { get; set; }
+        public float WorldY { get; set; }
 
         public Bone(BoneData data)
         {
