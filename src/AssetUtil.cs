@@ -6,7 +6,7 @@ public class AssetUtil {
         string realStreaming = Application.streamingAssetsPath + "/";
         // On Android, streaming assets sit inside the APK, so System.IO cannot open them and they
         // are read through a Java static readAsset.
-        if (path.StartsWith(realStreaming)) {
+        if (Application.platform == RuntimePlatform.Android && path.StartsWith(realStreaming)) {
             try {
                 object[] args = new object[1] { path.Substring(realStreaming.Length) };
                 AndroidJavaClass assetPlugin = new AndroidJavaClass("com.");
@@ -33,7 +33,7 @@ public class AssetUtil {
             return null;
         }
         else {
-            // Errors on this path are not caught.
+            // Elsewhere streaming assets are plain files; errors on this path are not caught.
             return System.IO.File.ReadAllText(path);
         }
     }

@@ -20,7 +20,7 @@ public class CameraAnimationControl : MonoBehaviour
     /// running.
     /// </summary>
     void StartCameraAnimation(){
-        string str = FileUtils.LoadFile(Application.dataPath, "AnimatonSwitchFile");
+        string str = FileUtils.LoadFile(Application.persistentDataPath, "AnimatonSwitchFile");
         if (str != null)
         {
             JsonData load = JsonMapper.ToObject(str);

@@ -30,7 +30,7 @@ public static class LuaCall
     {
         try
         {
-            FileStream fs = new FileStream(file, FileMode.Open);
+            FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(fs);
             fs.Close();

@@ -100,12 +100,12 @@ public class LuaScript : MonoBehaviour
         ParseInjectNode(transform);
         if (Util.GetCanvasGroup(gameObject) != null)
         {
-            scriptEnv.Set("CanvasGroup", transform);
+            scriptEnv.Set("CanvasGroup", Util.GetCanvasGroup(gameObject));
         }
 
         if (GetComponent<Animation>() != null)
         {
-            scriptEnv.Set("Anim", transform);
+            scriptEnv.Set("Anim", GetComponent<Animation>());
         }
 
         if (uiMdKey != null)

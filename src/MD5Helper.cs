@@ -6,7 +6,7 @@ public static class MD5Helper
     public static string FileMD5(string filePath)
     {
         byte[] buffer;
-        using (System.IO.FileStream file = new FileStream(filePath, FileMode.Open))
+        using (System.IO.FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read))
         {
             MD5 md5 = new MD5CryptoServiceProvider();
             buffer = md5.ComputeHash(file);

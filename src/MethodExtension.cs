@@ -11,9 +11,7 @@ public static class MethodExtension
     public static T GetOrAddComponent<T>(this GameObject go) where T : Component
     {
         T component = go.GetComponent<T>();
-        // The cast to object makes this a plain reference check that bypasses Unity's overloaded
-        // null comparison.
-        if (null == (object) component)
+        if (null == component)
         {
             component = go.AddComponent<T>();
         }

@@ -34,7 +34,7 @@ public class Switch : MonoBehaviour
     /// A missing file means on, and SetOpen then writes that default out at once.
     /// </summary>
     private void ShowSwitch(){
-        string str = FileUtils.LoadFile(Application.dataPath, "AnimatonSwitchFile");
+        string str = FileUtils.LoadFile(Application.persistentDataPath, "AnimatonSwitchFile");
         if (str != null)
         {
             JsonData load = JsonMapper.ToObject(str);
@@ -63,7 +63,7 @@ public class Switch : MonoBehaviour
         CloseIcon.SetActive(false);
         JsonData save = new JsonData();
         save["AnimSwitch"] = true;
-        FileUtils.SaveFile(Application.dataPath, "AnimatonSwitchFile", save.ToJson());
+        FileUtils.SaveFile(Application.persistentDataPath, "AnimatonSwitchFile", save.ToJson());
         isOpen = true;
     }
 
@@ -72,7 +72,7 @@ public class Switch : MonoBehaviour
         CloseIcon.SetActive(true);
         JsonData save = new JsonData();
         save["AnimSwitch"] = false;
-        FileUtils.SaveFile(Application.dataPath, "AnimatonSwitchFile", save.ToJson());
+        FileUtils.SaveFile(Application.persistentDataPath, "AnimatonSwitchFile", save.ToJson());
         isOpen = false;
     }
 }

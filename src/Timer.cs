@@ -19,11 +19,12 @@ public class Timer : DDOLSingleton<Timer>
 
     public void Update()
     {
-        // Walks backwards so that RemoveAt inside the loop does not skip a task.
-        for (int i = m_timerTask.Count - 1; i >= 0; --i)
+        // Walks a copy backwards, so a callback may stop timers; the ones it stopped are skipped.
+        TimerTask[] tasks = m_timerTask.ToArray();
+        for (int i = tasks.Length - 1; i >= 0; --i)
         {
-            var task = m_timerTask[i];
-            if (null != task)
+            var task = tasks[i];
+            if (null != task && m_timerTask.Contains(task))
             {
                 // A task fires at most once per frame. After a long stall nextActTime moves on by
                 // only one deltaTime, so missed calls catch up over the following frames.
@@ -35,7 +36,7 @@ public class Timer : DDOLSingleton<Timer>
                     // removed.
                     if (task.times == 0)
                     {
-                        m_timerTask.RemoveAt(i);
+                        m_timerTask.Remove(task);
                     }
                 }
             }

@@ -154,6 +154,7 @@ public class UiMgr : MonoBehaviour
                         for (int i = 0; i < gos.Length; i++)
                         {
                             Canvas c = gos[i].GetComponent<Canvas>();
+                            if (c == null) continue;
                             SetUiOrder(c, order);
                             order++;
                         }
@@ -189,10 +190,24 @@ public class UiMgr : MonoBehaviour
             canvas.renderMode = RMode;
             canvas.worldCamera = RunEnv.MainCamera;
             canvas.planeDistance = 10;
-            // Dialogs always take the next counter value and never trigger the renumbering done in
-            // Open.
+            // Dialogs take the next counter value; past UI_SORT_END everything open is renumbered
+            // as in Open, so dialogs stay under guides and tips.
             SetUiOrder(canvas, order);
             order++;
+        }
+        if (order > UI_SORT_END)
+        {
+            order = UI_SORT_START;
+            GameObject[] gos = new GameObject[dicUi.Count];
+            dicUi.Values.CopyTo(gos, 0);
+            System.Array.Sort(gos, new CanvasSortId());
+            foreach (GameObject open in gos)
+            {
+                Canvas c = open.GetComponent<Canvas>();
+                if (c == null) continue;
+                SetUiOrder(c, order);
+                order++;
+            }
         }
 
         LuaScript script = go.GetComponent<LuaScript>();
@@ -221,14 +236,14 @@ public class UiMgr : MonoBehaviour
         go.name = key;
 
         // Any existing child of the manager named key is destroyed before the new object is
-        // attached; the new object is then renamed to name.
+        // attached under that key.
         Transform guidTs = instance.transform.Find(key);
         if (guidTs != null)
         {
             GameObject.Destroy(guidTs.gameObject);
         }
         Util.AddChild(instance.transform, go.transform);
-        go.name = name;
+        go.name = key;
         Canvas canvas = go.GetComponent<Canvas>();
         if (null != canvas)
         {

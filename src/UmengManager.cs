@@ -77,9 +77,9 @@ public class UmengManager : MonoBehaviour
     //页面结束
     public void PageEnd()
     {
-        // Page time is only reported while a level runs, inside that level's event and keyed by
-        // page name; curPage is cleared either way.
-        if (!string.IsNullOrEmpty(levelId)){
+        // Page time is only reported while a level runs and a page is open, inside that level's
+        // event and keyed by page name; curPage is cleared either way.
+        if (!string.IsNullOrEmpty(levelId) && curPage != null){
             float dvalue = Time.realtimeSinceStartup - pageStartTime;
             Dictionary<string, string> dict = new Dictionary<string, string>();
             dict.Add(curPage, dvalue.ToString());

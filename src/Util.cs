@@ -39,7 +39,7 @@ public static class Util
     {
         try
         {
-            FileStream fs = new FileStream(file, FileMode.Open);
+            FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(fs);
             fs.Close();
@@ -213,8 +213,9 @@ public static class Util
     /// <typeparam name="T">The 1st type parameter.</typeparam>
     public static T AddComponent<T>(GameObject goParent, string childName = null, bool needAdd = true) where T : Component
     {
-        // Searches descendants only, and returns default when none is found.
-        Transform tfChild = FindTheChild(goParent, childName);
+        // With no child name the component goes on goParent itself; otherwise on the first matching
+        // descendant, and default is returned when none is found.
+        Transform tfChild = childName == null ? goParent.transform : FindTheChild(goParent, childName);
         if(tfChild != null)
         {
             return GetOrAddComponent<T>(tfChild, needAdd);

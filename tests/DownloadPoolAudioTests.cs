@@ -360,6 +360,7 @@ public class DownloadPoolAudioTests : GameTest
         Host.Reset(); // the next run, same saved data
         um = Umeng2Levels();
         um.StartLevel("L2");
+        um.PageEnd(); // no page open: nothing to report
         Host.Run(1f, 0.5f);
         um.StartLevel("L2"); // the open one is reported failed
         Host.Run(3f, 0.5f);
@@ -390,10 +391,12 @@ public class DownloadPoolAudioTests : GameTest
     }
 
     [Fact]
-    public void J20_AssetUtil_StreamingPathNeedsTheDevice_OtherPathsThrow()
+    public void J20_AssetUtil_StreamingPathNeedsTheDeviceOnAndroid_OtherPathsThrow()
     {
         string file = Application.streamingAssetsPath + "/cfg.txt";
         File.WriteAllText(file, "x=1");
+        Assert.Equal("x=1", AssetUtil.ReadFile(file));
+        Host.Platform = RuntimePlatform.Android;
         Assert.Null(AssetUtil.ReadFile(file));
         Assert.True(Logged("Exception: System.Exception: AndroidJavaClass is only supported on Android"));
         Assert.Throws<FileNotFoundException>(() => AssetUtil.ReadFile(Path.Combine(Host.DataPath, "none.txt")));

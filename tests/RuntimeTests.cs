@@ -119,13 +119,13 @@ public class RuntimeTests : GameTest
         script.cfgScript = Script("j02cfg = j02pre .. 'c'");
         script.runScript = Script(@"
             function awake() _G.j02 = table.concat({ j02cfg, Close.name, Title.name, gameObject.name, transform.name,
-                self.name, UiMdKey, tostring(CanvasGroup ~= nil), tostring(Anim ~= nil) }, ',') end
+                self.name, UiMdKey, tostring(CanvasGroup.alpha), tostring(Anim.isPlaying) }, ',') end
             function start() _G.j02s = 'started' end
             function update() _G.j02u = UiMdKey .. '/' .. tostring(Late and Late.name) end
             function ondestroy() CS.Log.Infor('bye ' .. j02cfg) end");
         go.SetActive(true);
 
-        Assert.Equal("pc,Close_FBtn,Title_FTxt,Panel,Panel,Panel,main,true,true", Lua("return j02")[0]);
+        Assert.Equal("pc,Close_FBtn,Title_FTxt,Panel,Panel,Panel,main,1,false", Lua("return j02")[0]);
         Assert.Null(Lua("return j02cfg")[0]); // the object's own table keeps its assignments
         Assert.Same(sCam.GetComponent<Camera>(), RunEnv.SceneCamera);
         Host.Frame();
@@ -249,6 +249,7 @@ public class RuntimeTests : GameTest
         Assert.Same(text, direct.transform.GetOrAddComponent<Text>());
         Assert.NotNull(text.GetOrAddComponent<Image>());
         Assert.NotNull(direct.GetComponent<Image>());
+        Assert.Same(root.AddComponent<Text>(), Util.AddComponent<Text>(root));
 
         Assert.True(LuaCall.CheckExist(direct.transform));
         UnityEngine.Object.Destroy(direct);
@@ -363,6 +364,11 @@ public class RuntimeTests : GameTest
         Assert.Same(tips.parent, guide.parent);
         Assert.Equal(11, Order(guide));
         Assert.Equal(RenderMode.ScreenSpaceOverlay, guide.GetComponent<Canvas>().renderMode);
+        UiMgr.OpenGuide("ui", "Guide", "g");
+        UiMgr.OpenGuide("ui", "Guide", "g"); // replaces the first
+        Host.Frame();
+        Assert.Equal(5, tips.parent.childCount);
+        Assert.NotNull(tips.parent.Find("g"));
 
         UiMgr.CloseUi("Confirm1");
         UiMgr.CloseAll();
@@ -378,9 +384,11 @@ public class RuntimeTests : GameTest
     [Fact]
     public void UiMgr_OrdersPastTen_RenumberedInStackingOrder()
     {
-        BuildUi();
+        var multi = BuildUi().parent.Find("Multi");
         for (int i = 1; i <= 10; i++)
             Prefab("ui/P" + i, typeof(Canvas));
+        Prefab("ui/Plain");
+        UiMgr.OpenUi("ui", "Plain", null, -1); // no Canvas: skipped when renumbering
         Prefab("ui/Fix", typeof(Canvas));
         Prefab("ui/Next", typeof(Canvas));
         var fix = UiMgr.OpenUi("ui", "Fix", null, 7); // pinned, the counter stays
@@ -398,6 +406,10 @@ public class RuntimeTests : GameTest
         // P4 (4), Fix (7), P9 (9), P10 (10) become 1..4
         Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { Order(kept[0]), Order(fix), Order(kept[1]), Order(kept[2]) });
         Assert.Equal(5, Order(UiMgr.OpenUi("ui", "Next", null, -1)));
+        UiMgr.CloseAll();
+        for (int i = 0; i < 6; i++)
+            UiMgr.OpenMsgBox("ui", "Next", null);
+        Assert.Equal(6, Order(multi.GetChild(5))); // renumbered past 10, under the guide and tips
     }
 
     [Fact]

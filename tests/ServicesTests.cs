@@ -233,6 +233,10 @@ public class ServicesTests : GameTest
         timer.ClearAll(owner);
         Host.Run(1f, 0.25f);
         Assert.Equal(new[] { 3, 1, 1 }, new[] { every, stopped, cleared });
+        timer.AddTimerTask(0.5f, o => cleared += 10, owner);
+        timer.AddTimerTask(0.5f, o => timer.ClearAll(this), this);
+        Host.Run(0.75f, 0.25f); // the callback stops its own timers; the others still run
+        Assert.Equal(new[] { 4, 11 }, new[] { every, cleared });
 
         Lua(@"
             ticks = 0
@@ -340,13 +344,13 @@ public class ServicesTests : GameTest
         sw.CloseIcon = close;
         var cam = Go("Camera", typeof(Animator), typeof(CameraAnimationControl));
         Host.Frame();
-        Assert.Contains("true", FileUtils.LoadFile(Application.dataPath, "AnimatonSwitchFile"));
+        Assert.Contains("true", FileUtils.LoadFile(Application.persistentDataPath, "AnimatonSwitchFile"));
         Assert.True(cam.GetComponent<Animator>().enabled);
 
         sw.gameObject.SendMessage("OnMouseUp");
         Assert.False(open.activeSelf);
         Assert.True(close.activeSelf);
-        Assert.Contains("false", FileUtils.LoadFile(Application.dataPath, "AnimatonSwitchFile"));
+        Assert.Contains("false", FileUtils.LoadFile(Application.persistentDataPath, "AnimatonSwitchFile"));
 
         Host.Reset();   // next run, same saved file
         cam = Go("Camera", typeof(Animator), typeof(CameraAnimationControl));
@@ -361,7 +365,7 @@ public class ServicesTests : GameTest
         Assert.True(close.activeSelf);
         sw.gameObject.SendMessage("OnMouseUp");
         Assert.True(open.activeSelf);
-        Assert.Contains("true", FileUtils.LoadFile(Application.dataPath, "AnimatonSwitchFile"));
+        Assert.Contains("true", FileUtils.LoadFile(Application.persistentDataPath, "AnimatonSwitchFile"));
     }
 
     // Rule: a missing file loads as null, an empty one as ""; saving replaces; lines are joined.
