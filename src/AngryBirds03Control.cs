@@ -28,7 +28,7 @@ public class AngryBirds03Control : MonoBehaviour
     }
 
     /// <summary>
-    /// Any pig left gives 0 stars. Cleared with one bird left gives 2, and with two gives 3.
+    /// Any pig left gives 0 stars. Cleared with no bird left gives 1, with one 2, and with two 3.
     /// </summary>
     void GameOver(){
         if (Pig1s.Length != 0)
@@ -43,6 +43,10 @@ public class AngryBirds03Control : MonoBehaviour
             }
             else if(Bird1s.Length==2){
                 FinishUi.MyScore = 3;
+            }
+            else if (Bird1s.Length == 0)
+            {
+                FinishUi.MyScore = 1;
             }
         }
         FinishUi.isFinish = true;

@@ -83,7 +83,7 @@ public class Bird1 : MonoBehaviour
     }
     void OnMouseDown()
     {
-        if (isReady)
+        if (isReady && spring != null)
         {
             // With the spring off, Dragging can place the bird directly.
             spring.enabled = false;
@@ -95,7 +95,7 @@ public class Bird1 : MonoBehaviour
 
     void OnMouseUp()
     {
-        if (isReady)
+        if (isReady && spring != null)
         {
             spring.enabled = true;
             GetComponent<Rigidbody2D>().isKinematic = false;
@@ -108,7 +108,7 @@ public class Bird1 : MonoBehaviour
             CameraControl.SceneScale = true;
             isFollow = true;
         }
-        else
+        else if (!isReady)
         {
             GetComponent<Animator>().SetBool("isJump", true);
         }

@@ -32,6 +32,7 @@ public class Cake : MonoBehaviour
 
     private GameObject cirCleEff;
     private SkeletonAnimation skAnim;
+    private bool escaping;
 
     /// <summary>
     /// Spawns far off-screen and then moves next to the player, so pos is an offset from
@@ -65,6 +66,7 @@ public class Cake : MonoBehaviour
         }
         // Eaten cakes come back to the pool shrunk, so scale is reset on every enable.
         this.transform.localScale = Vector3.one;
+        escaping = false;
         if (skAnim != null)
         { 
             LuaCall.PlayAnimAppend(skAnim.transform, closeEyeAnim);
@@ -128,8 +130,8 @@ public class Cake : MonoBehaviour
        var dist = transform.position + (transform.position - mainPlayer.position) * 3;
       var distM= new Vector2(dist.x - transform.localPosition.x, dist.y - transform.localPosition.y);
        var t= distM.magnitude/ escapeSpeed/5;
-        // escapeSpeed is the tween duration in seconds, so a larger value makes the escape slower.
-        transform.DOMove(dist, escapeSpeed).OnComplete(() =>
+        // The escape lasts that distance over five times escapeSpeed, so a larger value is faster.
+        transform.DOMove(dist, t).OnComplete(() =>
         {
             UnSpwanSelf();
         });
@@ -157,8 +159,9 @@ public class Cake : MonoBehaviour
         var distM = dist.sqrMagnitude;
         if (!canEat)
         {
-            if (distM <= escapeDistance) // 距离危险接近逃跑
+            if (distM <= escapeDistance && !escaping) // 距离危险接近逃跑
             {
+              escaping = true;
               OpenEye();
             }
         }

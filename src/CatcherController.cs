@@ -48,7 +48,7 @@ public class CatcherController : MonoBehaviour
 
     public void ClearAttack(int id = -1)
     {
-        if (id > 0 && id < Attaches.Length)
+        if (id >= 0 && id < Attaches.Length)
         {
             LuaCall.DestroyAllChildren(Attaches[id]);
 

@@ -60,7 +60,8 @@ public class ChaseBhv : MonoBehaviour
 
 		if (Vector3.Distance(MyTransform.position, Target.position) < 0.2f)
 		{
-			MyTransform.parent = Target;
+			if (NeedAttachAfterReach)
+				MyTransform.parent = Target;
 			Target = null;
 		}
 	}

@@ -65,11 +65,11 @@ public class LevelOneOpen : MonoBehaviour
             climMonkey.gameObject.transform.parent = rattnPos[i];
             var sa = rattan[i];
             sa.AnimationState.SetAnimation(0, "swayed1", false);
-            sa.AnimationState.Complete += (Spine.TrackEntry t) =>
+            sa.AnimationState.Tracks.Items[0].Complete += (Spine.TrackEntry t) =>
             {
                 sa.AnimationState.SetAnimation(0, "swayed2", false);
                 sa.AnimationState.ClearListenerNotifications();
-                sa.AnimationState.Complete += (Spine.TrackEntry tt) =>
+                sa.AnimationState.Tracks.Items[0].Complete += (Spine.TrackEntry tt) =>
                 {
                     sa.AnimationState.ClearListenerNotifications();
                     sa.AnimationState.SetAnimation(0, "stand", false);

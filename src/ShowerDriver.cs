@@ -62,6 +62,7 @@ public class ShowerDriver : MonoBehaviour
         else
         {
             DDOLSingleton<AudioManager>.Instance.StopSoundEff($"{soundPack}{soundName}");
+            playing = false;
         }
     }
 

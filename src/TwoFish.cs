@@ -60,6 +60,8 @@ public class TwoFish : MonoBehaviour
 
     Transform netbag;
 
+    static System.Random random = new System.Random();
+
     private void Awake()
     {
         startPos = transform.localPosition;
@@ -108,11 +110,12 @@ public class TwoFish : MonoBehaviour
 
     public void OnMouseUp()
     {
+        EFishState lastState = curState;
         if(canCatch)
         ChangeState(EFishState.Catching);
         else ChangeState(EFishState.Escape);
 
-        if (curState == EFishState.Flow)
+        if (lastState == EFishState.Flow)
         {
             transform.GetComponentInChildren<Animation>().Stop();
         }
@@ -222,11 +225,14 @@ public class TwoFish : MonoBehaviour
     {
         if (canEscape)
         {
-            LuaCall.PlayAnimAppend(spineAnim.transform, catcheAnimName, 0, 1, (p) => {
+            UnityActionEx escape = (p) => {
                 DDOLSingleton<EventMgr>.Instance.Send(DDOLSingleton<EventMgr>.Instance.GetEvtKey("EvtOnFishEscape"), transform);
                 tarPos.Set(-30, transform.localPosition.y, transform.localPosition.z);
                 SwimToNextPos(escapeSpeed);
-            }, true);
+            };
+            if (spineAnim != null)
+                LuaCall.PlayAnimAppend(spineAnim.transform, catcheAnimName, 0, 1, escape, true);
+            else escape(transform);
         }
         else
         {
@@ -291,7 +297,7 @@ public class TwoFish : MonoBehaviour
 
     void SetRandomPos()
     {
-        System.Random ran = new System.Random();
+        System.Random ran = random;
         double x = ran.NextDouble();
         double _x = ((moveMaxX) * 2) * x - moveMaxX;
 

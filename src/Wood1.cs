@@ -28,11 +28,11 @@ public class Wood1 : MonoBehaviour
     /// </summary>
     void OnCollisionEnter2D(Collision2D collision){
         float colSpeed = collision.relativeVelocity.sqrMagnitude;
-        if (colSpeed > damageImpactSpeedSqr1 && colSpeed < damageImpactSpeedSqr2)
+        if (colSpeed > damageImpactSpeedSqr1 && colSpeed < damageImpactSpeedSqr2 && spriteRenderer.sprite != sprite2 && spriteRenderer.sprite != sprite3)
         {
             spriteRenderer.sprite = sprite1;
         }
-        if (colSpeed > damageImpactSpeedSqr2 && colSpeed < damageImpactSpeedSqr3)
+        if (colSpeed > damageImpactSpeedSqr2 && colSpeed < damageImpactSpeedSqr3 && spriteRenderer.sprite != sprite3)
         {
             spriteRenderer.sprite = sprite2;
         }

@@ -175,6 +175,7 @@ public class MiniGamesBTests : GameTest
         Assert.Equal(2, Score(typeof(AngryBirds02Control), 0, 2));
         Assert.Equal(2, Score(typeof(AngryBirds03Control), 0, 1));
         Assert.Equal(3, Score(typeof(AngryBirds03Control), 0, 2));
+        Assert.Equal(1, Score(typeof(AngryBirds03Control), 0, 0));
         Assert.Equal(-1, Score(typeof(AngryBirds03Control), 1, 1));
         var stars = Stars(Cam());
         (FinishUi.MyScore, FinishUi.isFinish) = (2, true);
@@ -195,7 +196,7 @@ public class MiniGamesBTests : GameTest
             Host.Frame();
             var sr = go.GetComponent<SpriteRenderer>();
             // relative speed -> sprite (squared speed against 1, 4, 9, 16; exactly 2 changes nothing)
-            foreach (var (speed, want) in new (float, Sprite)[] { (0.9f, null), (1.5f, sp[0]), (3.5f, sp[2]), (2f, sp[2]), (2.5f, sp[1]) })
+            foreach (var (speed, want) in new (float, Sprite)[] { (0.9f, null), (1.5f, sp[0]), (2.5f, sp[1]), (3.5f, sp[2]), (2f, sp[2]), (2.5f, sp[2]) })
             {
                 go.SendMessage("OnCollisionEnter2D", new Collision2D { relativeVelocity = new Vector2(0, speed) });
                 Assert.Same(want, sr.sprite);
@@ -355,6 +356,11 @@ public class MiniGamesBTests : GameTest
         Assert.False(cake.gameObject.activeSelf);  // back in the pool
         Assert.Equal(7, s.transform.childCount);
         Near(s.transform.GetChild(5).position + V(0, 0.8f), s.transform.GetChild(6).position);
+        int restored = 0;
+        ev.Reg("EvtCakeRestore", p => restored++, this);
+        Cake.CreateCake(prefab.transform, null, V(1, 0), false);
+        Host.Run(2.5f);
+        Assert.Equal(1, restored);  // a shy cake near the head escapes once
     }
 
     [Fact]
@@ -419,7 +425,7 @@ public class MiniGamesBTests : GameTest
         var tail = Child(catcher, "Tail").transform;
         var head = At(Child(catcher, "Head"), 0, -120);
         var attaches = Child(head, "Attaches");
-        Child(attaches, "a0");
+        var a0 = Child(attaches, "a0");
         var a1 = Child(attaches, "a1").transform;
         catcher.AddComponent<CatcherController>();
         var toy = At(Go("toy"), 300, -300).transform;
@@ -432,6 +438,10 @@ public class MiniGamesBTests : GameTest
         Host.Run(0.5f);
         Assert.Equal(1, LuaNum("m2_got"));
         Assert.Equal(120f, Vector3.Distance(head.transform.position, tail.position), 2);  // swinging again
+        var t0 = Child(a0, "t0");
+        Lua("CS.LuaCall.ClearAttachTrans(m2('catcher'), 0)");
+        Host.Frame();
+        Assert.True(t0 == null && toy != null);  // the first point only
         Lua("CS.LuaCall.ClearAttachTrans(m2('catcher'), -1)");
         Host.Frame();
         Assert.True(toy == null);
@@ -479,12 +489,20 @@ public class MiniGamesBTests : GameTest
             return t.transform;
         }).ToArray();
         var (a, b, c) = (fish[0], fish[1], fish[2]);
+        var lf = Child(pond, "flow").AddComponent<TwoFish>();  // legacy animation, no Spine
+        var anim = Child(lf.gameObject, "body").AddComponent<Animation>();
+        anim.AddClip(new AnimationClip { name = "swim", length = 1, wrapMode = WrapMode.Loop }, "swim");
+        (lf.canEscape, lf.moveMaxX, lf.moveMinY, lf.moveMaxY) = (true, 0.3f, 0, 0);
         Host.Frame();
         ev.Send("EvtFishStart", null);
         Host.Run(0.5f);
         foreach (var f in fish) f.SendMessage("OnMouseUp");
         Assert.Equal(fish, clicks.Select(i => i.fish));
         Assert.Equal(new[] { true, false, false }, clicks.Select(i => i.catchSuc));
+        Assert.True(anim.isPlaying);  // flowing
+        lf.SendMessage("OnMouseUp");
+        Assert.False(anim.isPlaying);
+        Assert.Contains(lf.transform, escaped);
         Host.Run(0.6f);
         Assert.Contains(c, escaped);  // after its caught clip (0.5 s)
         for (int i = 0; i < 900 && !escaped.Contains(b); i++) Host.Frame();
