@@ -28,6 +28,7 @@ public class BubbleUp : MonoBehaviour
 
 	void Boom ()
 	{
+		boomTime = float.MaxValue;
 		transform.GetComponent<SkeletonAnimation> ().state.SetAnimation (1, "click", false);
 		StartCoroutine (CloseDellay ());
 	}

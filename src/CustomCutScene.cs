@@ -57,6 +57,7 @@ public class CustomCutScene : MonoBehaviour
 	{
 		yield return null;
 		rawImg.enabled = true;
+		cutSceneCam.gameObject.SetActive (true);
 		cutSceneCam.backgroundColor = sceneBackgourndColor;
 		if (type < skelMecList.Count)
 		{
@@ -67,6 +68,7 @@ public class CustomCutScene : MonoBehaviour
 			float elapsedTime = 0.0f;
 			//计算对角线长度,使圆能够完全包住平面
 			float len = Mathf.Sqrt (Screen.width * Screen.width + Screen.height * Screen.height) * 1.1f;
+			cutSceneMat.DisableKeyword ("_CIRCLE_MASK_INV");
 			cutSceneMat.EnableKeyword ("_CIRCLE_MASK_NORMAL");
 			while (elapsedTime < animTime)
 			{

@@ -15,11 +15,10 @@ public class FloatMove : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // current is in radians for Mathf.Sin. Capping it at 360 freezes the bob after 360/speed
-        // seconds.
+        // current is in radians for Mathf.Sin, wrapped by a full turn so it keeps its precision.
         current += Time.deltaTime * speed;
-        if (current >= 360)
-            current = 360;
+        if (current >= Mathf.PI * 2)
+            current -= Mathf.PI * 2;
         float y = Mathf.Sin(current) * amplitude;
         // y is set outright each frame, so any other local y offset is overwritten.
         transform.localPosition = new Vector3(transform.localPosition.x, y, transform.localPosition.z);

@@ -62,6 +62,7 @@ public class FollowingBhv : MonoBehaviour
             {
                 Vector3 rolePos = GetCamera().WorldToScreenPoint(transform.position);
                 Vector3 dir = Input.mousePosition - rolePos;
+                dir.z = 0;
                 if (FollowingType == BoneFollowType.TransXY)
                 {
                     float xValue = Mathf.Abs(dir.x * 2 / Screen.width);

@@ -92,6 +92,7 @@ public class ImgObj : MonoBehaviour
                 if (RectTransformUtility.RectangleContainsScreenPoint(transRect, Input.mousePosition, GetCamera()))
                 {
                     Act?.Invoke();
+                    TouchActive = false;
                     Invoke("PlayParticle", 0.1f);
                 }
             }
@@ -101,6 +102,7 @@ public class ImgObj : MonoBehaviour
                 if ((wPos - Input.mousePosition).magnitude < 50)
                 {
                     Act?.Invoke();
+                    TouchActive = false;
                     Invoke("PlayParticle", 0.1f);
                 }
             }

@@ -14,10 +14,14 @@ public class LoadSceneUI : MonoBehaviour
 
     private float lemonOrgTimer;
 
-    void OnEnable()
+    void Awake()
     {
         lemonOrgTimer = lemonTimer;
         monkeyOrgX = Monkey.anchoredPosition;
+    }
+
+    void OnEnable()
+    {
         ReStart();
     }
 

@@ -971,7 +971,7 @@ public static class LuaCall
         if (trans == null)
         {
             List<int> cls = new List<int>();
-            foreach (var kv in AnimSeqMgr)
+            foreach (var kv in LuaAnimSeqMgr)
             {
                 if (kv.Value == null)
                 {
@@ -988,7 +988,7 @@ public static class LuaCall
             }
             for (int i = 0; i < cls.Count; i++)
             {
-                AnimSeqMgr.Remove(cls[i]);
+                LuaAnimSeqMgr.Remove(cls[i]);
             }
             return;
         }
@@ -1477,8 +1477,8 @@ public static class LuaCall
         if (component != null)
         {
             Vector2 world = component.ViewportToWorldPoint((Vector2)new Vector2(x, y));
-            trans.position = new Vector3(world.x, world.y, trans.position.z);
-            DoTw.DoMove(trans, world,time,act);
+            Vector3 pos = new Vector3(world.x, world.y, trans.position.z);
+            DoTw.DoMove(trans, pos,time,act);
         }
         else
         {

@@ -41,7 +41,7 @@ public class OpenFlower : MonoBehaviour
     {
         if (mask != null)
         {
-            mask.DOScale(Vector3.one * 50, spriteOpenTime);
+            mask.DOScale(Vector3.one * maskEndScale, spriteOpenTime);
         }
 
         if (flowers != null && flowers.Count > 0)

@@ -32,7 +32,7 @@ public class RandomShowSpineNode : MonoBehaviour
     void DoClose()
     {
         spineAnim.AnimationState.SetAnimation(0, aniNameClose, false);
-        RunEnv.Instance.DelayCall(2f, DoOpen);
+        Invoke("DoOpen", 2f);
     }
 
     void DoOpen()
@@ -43,6 +43,6 @@ public class RandomShowSpineNode : MonoBehaviour
             curColor.a = 1;
         slot.SetColor(curColor);
         spineAnim.AnimationState.SetAnimation(0, aniNameOpen, false);
-        RunEnv.Instance.DelayCall(2f, DoClose);
+        Invoke("DoClose", 2f);
     }
 }

@@ -241,6 +241,10 @@ public class AnimationEffectsTests : GameTest
         Assert.Equal("b", Playing(blink));
         Assert.Same(tex, TexOf(leg));
         Assert.Equal(0f, fs.A);
+        var bs = LuaCall.GetAnimState(blink.transform);
+        UnityEngine.Object.Destroy(blink);
+        Host.Run(2f); // a destroyed node plays on no more
+        Assert.Equal("b", bs.Tracks.Items[0].Animation.Name);
     }
 
     // J23: AlphaChanger fades an Image, a SpriteRenderer or a skeleton; without fadeInOnEnable it waits for ChangeAlpha.
@@ -315,9 +319,9 @@ public class AnimationEffectsTests : GameTest
             D.DelayCall(0.5, mark('delay'))
             D.LoopCall(0.25, mark('loop'), 3)");
         var g = RunEnv.LuaEnv.Global;
-        Assert.Equal(16f / 9 * 5, g.Get<Transform>("ball").position.x, 3);
         Assert.Equal(90f, g.Get<Transform>("spin").eulerAngles.z, 1);
         Host.Run(1.05f);
+        Assert.Equal(16f / 9 * 5, g.Get<Transform>("ball").position.x, 3);
         var marks = ((object[])Lua("return table.unpack(j24)")).Cast<string>().OrderBy(x => x);
         Assert.Equal(new[] { "delay", "fwd Arrow", "loop", "loop", "loop", "move", "view" }, marks);
         var box = g.Get<Transform>("box");
@@ -661,6 +665,9 @@ public class AnimationEffectsTests : GameTest
         Host.Run(1f);
         Assert.True(lemons[0].gameObject.activeSelf && lemons[1].gameObject.activeSelf);
         Assert.InRange(monkey.anchoredPosition.x, 0, 50);
+        ui.SetActive(false);
+        ui.SetActive(true); // starts over from the monkey's first place
+        Assert.Equal(0f, monkey.anchoredPosition.x);
     }
 
     // J27: GenStart from Lua bursts copies that rise; a click on one calls back and pops it; all fade and go.
@@ -694,6 +701,10 @@ public class AnimationEffectsTests : GameTest
         Host.SetMouse(cam.WorldToScreenPoint(first.position), true);
         Host.Frame();
         Host.SetMouse(Vector3.zero, false);
+        Host.Frame();
+        Host.SetMouse(cam.WorldToScreenPoint(first.position), true);
+        Host.Frame(); // a popped one counts no second click
+        Host.SetMouse(Vector3.zero, false);
         Host.Run(0.15f);
         Assert.Equal(1.0, Lua("return j27")[0]);
         Assert.False(first.GetComponent<SpriteRenderer>().enabled || first.GetComponent<Collider2D>().enabled);
@@ -726,6 +737,7 @@ public class AnimationEffectsTests : GameTest
         bool arrived = false;
         paddle.GoGoGo(T("From"), T("To", 3), () => arrived = true);
         var bob = T("Bob").gameObject.AddComponent<FloatMove>();
+        bob.speed = 1 + 400 * Mathf.PI; // 200 turns a second: past 360 rad it still bobs
         var roll = T("Roll", 1).gameObject.AddComponent<BackgroundRoll>();
         roll.Speed = 2;
         roll.RepeatDis = 3;
@@ -761,6 +773,7 @@ public class AnimationEffectsTests : GameTest
         Assert.Equal(120f, (head.position - tail.position).magnitude, 2);
         Host.Run(0.2f);
         Assert.Equal("click", Playing(b0, 1));
+        Assert.True(LuaCall.GetAnimState(b0.transform).Tracks.Items[1].TrackTime > 0.05f); // burst once, not every frame
         Assert.Equal(0.5f * Mathf.Sin(0.5f), bob.transform.localPosition.y, 2);
         Assert.Equal(-0.5f, river.rivers[0].localPosition.x, 2);
         Host.Run(0.6f);
@@ -771,7 +784,7 @@ public class AnimationEffectsTests : GameTest
         Assert.True(arrived);
         Near(new Vector3(3, 0, 0), paddle.transform.position);
         Host.Run(0.3f);
-        Assert.Equal(50f, mask.localScale.x, 2);
+        Assert.Equal(30f, mask.localScale.x, 2);
         Assert.True(rose.gameObject.activeSelf);
 
         var clock = Go("Clock");
@@ -817,6 +830,11 @@ public class AnimationEffectsTests : GameTest
         Host.SetMouse(new Vector3(1440, 540), true);
         Host.Frame();
         Assert.Equal(0.05f, bhv.position.x, 3);
+        var rot = T("Rot", 0, 0, null, typeof(FollowingBhv));
+        rot.GetComponent<FollowingBhv>().FollowingType = BoneFollowType.Rotate;
+        Host.SetMouse(new Vector3(970, 540), true);
+        Host.Frame(); // turns in the screen plane
+        Near(Vector3.right, rot.up);
     }
 
     // J27: MyGradient colours vertices by height; SSTexDraw shows one sprite, masks and hides them;
