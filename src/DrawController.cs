@@ -96,7 +96,8 @@ public class DrawController : MonoBehaviour
 
     public void SetNumer(int number)
     {
-        Transform ways = transform.Find("Ways/W1");
+        this.number = number;
+        Transform ways = transform.Find("Ways/W" + number);
         this.ways = new RectTransform[ways.childCount];
         check = new bool[ways.childCount];
         for (int i = 0; i < ways.childCount; i++)

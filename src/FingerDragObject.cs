@@ -59,7 +59,7 @@ public class FingerDragObject : MonoBehaviour
 
     private void OnFingerDown(LeanFinger finger)
     {
-        if (LeanTouch.GetCamera(currentCamera, null) != null)
+        if ((currentCamera = LeanTouch.GetCamera(currentCamera, null)) != null)
         {
             Ray ray = currentCamera.ScreenPointToRay(finger.ScreenPosition);
             // Tries a 3D hit on this object's own layer first, then falls back to a 2D point test.
@@ -96,6 +96,8 @@ public class FingerDragObject : MonoBehaviour
 
     void StartDrag()
     {
+        if (state == DragState.Drag)
+            return;
         oldPos = gameObject.transform.position;
         state = DragState.Drag;
         LeanTouch.OnFingerUpdate += OnFingerUpdate;

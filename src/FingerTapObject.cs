@@ -37,7 +37,7 @@ public class FingerTapObject : MonoBehaviour
     
     void OnFingerTap(LeanFinger finger)
     {
-        if (LeanTouch.GetCamera(currentCamera, null) != null)
+        if ((currentCamera = LeanTouch.GetCamera(currentCamera, null)) != null)
         {
             if (enabled)
             {

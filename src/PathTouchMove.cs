@@ -152,7 +152,7 @@ public class PathTouchMove : MonoBehaviour
 
         var tempPoint = (anotherNearestPoint - nearestPoint).normalized;
         var proj = Vector3.Dot(tempPoint, pos - nearestPoint);
-        return nearestPoint + tempPoint * Mathf.Clamp01(proj);
+        return nearestPoint + tempPoint * Mathf.Clamp(proj, 0, (anotherNearestPoint - nearestPoint).magnitude);
     }
 
     public void OverlapCheck()
@@ -180,7 +180,7 @@ public class PathTouchMove : MonoBehaviour
 
     void OnFingerDown(LeanFinger finger)
     {
-        if (LeanTouch.GetCamera(currentCamera, null) != null)
+        if ((currentCamera = LeanTouch.GetCamera(currentCamera, null)) != null)
         {
             var ray = currentCamera.ScreenPointToRay(finger.ScreenPosition);
             // Tries 3D colliders on this object's layer first, with at most 16 hits.
@@ -221,6 +221,7 @@ public class PathTouchMove : MonoBehaviour
 
     void StartDrag()
     {
+        if (state == DragState.Drag) return;
         oldPos = gameObject.transform.position;
         state = DragState.Drag;
         // Subscribed only while dragging. OnDisable unsubscribes based on state, so state must

@@ -15,6 +15,7 @@ public class RigidBodyBhv : MonoBehaviour {
     public bool AutoTrigger;
 
     void Awake () {
+        Rigidbody2D = transform.GetComponent<Rigidbody2D>();
     }
 
     void Start () {

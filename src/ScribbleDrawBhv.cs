@@ -190,8 +190,6 @@ public class ScribbleDrawBhv : MonoBehaviour {
                         if (CheckPointRange(trans, tPos, out var p)) {
                             StartScribble(p, trans);
                             CurPonitId ++;
-                            if (CurPonitId >= CurWay.childCount)
-                                ActiveNextWay();
                         }
                     }
                 }
@@ -222,7 +220,7 @@ public class ScribbleDrawBhv : MonoBehaviour {
                         }
                     }
                 } else {
-                    if (Input.GetMouseButtonUp(0)) {
+                    if (Input.GetMouseButtonUp(0) && MouseDownFingerId == 1) {
                         MouseDownFingerId = 0;
                         EndScribble();
                     }

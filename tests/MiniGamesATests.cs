@@ -471,6 +471,17 @@ public class MiniGamesATests : GameTest
         Near(new Vector3(2, 0, 0), runner.transform.position);
         Assert.Equal(2, win);
         Assert.True(Px(s.painter.renderTexture, 40, 32).a > 0.9f);
+
+        Host.Platform = RuntimePlatform.Android; // a finger through the whole way, then lifted: one step, no fail
+        s.ActiveDraw(null, null, steps.Add, () => wrong++);
+        foreach (var p in Full)
+        {
+            Host.SetTouches(new Touch { position = p });
+            Host.Frame();
+        }
+        Host.SetTouches();
+        Host.Frame();
+        Assert.Equal((1, 2), (wrong, steps.Count));
     }
 
     [Fact]
@@ -508,6 +519,11 @@ public class MiniGamesATests : GameTest
         Assert.Equal(Red, Px(painter.renderTexture, 24, 32));
         Host.Run(3f);
         Assert.Equal("书写<1>成功", tip());
+        board.transform.Find("Ways/W1").name = "W2";
+        dc.SetNumer(2);
+        Stroke(Scr(-2, 0), Scr(2, 0));
+        Host.Run(1f);
+        Assert.Equal("书写<2>失败", tip());
     }
 
     [Fact]

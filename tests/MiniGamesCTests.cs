@@ -93,11 +93,10 @@ public class MiniGamesCTests : GameTest
     [Fact]
     public void J39_FingerDragTapAndSelect_FollowInput()
     {
-        var cam = Cam();
+        Cam(); // no camera given: the main one is used
         Go("Touch", typeof(LeanTouch));
         var ball = Go("Ball", typeof(BoxCollider2D), typeof(FingerDragObject), typeof(TapEvent));
         var drag = ball.GetComponent<FingerDragObject>();
-        drag.currentCamera = cam;
         drag.targetLayer = 1;
         ball.GetComponent<TapEvent>().selectedOrder = 5;
         At(Go("Box", typeof(BoxCollider2D)), 3, 0);
@@ -105,7 +104,6 @@ public class MiniGamesCTests : GameTest
         card.GetComponent<SpriteRenderer>().sortingOrder = 2;
         card.AddComponent<SelectableSpriteLayerOrder>().selectedOrder = 9;
         var tap = card.AddComponent<FingerTapObject>();
-        tap.currentCamera = cam;
         var ev = new List<string>();
         drag.onDragStart.AddListener(g => ev.Add("start"));
         drag.onDragEnd.AddListener(g => ev.Add("end"));
@@ -128,14 +126,13 @@ public class MiniGamesCTests : GameTest
         Assert.Equal(2, Order(card));
     }
 
-    PathTouchMove Train(List<string> ev)
+    PathTouchMove Train(List<string> ev, float end = 4)
     {
-        var cam = Cam();
+        Cam();
         Go("Touch", typeof(LeanTouch));
         var path = Go("Path", typeof(PathManager)).GetComponent<PathManager>();
-        path.waypoints = new[] { 0f, 2f, 4f }.Select(x => At(new GameObject("W" + x), x, 0).transform).ToArray();
+        path.waypoints = new[] { 0f, end / 2, end }.Select(x => At(new GameObject("W" + x), x, 0).transform).ToArray();
         var t = At(Go("Train", typeof(BoxCollider2D), typeof(PathTouchMove)), -5, -3).GetComponent<PathTouchMove>();
-        t.currentCamera = cam;
         t.targetPath = path;
         t.onDragStart.AddListener(g => ev.Add("start"));
         t.onDragEnd.AddListener(g => ev.Add("end"));
@@ -151,6 +148,15 @@ public class MiniGamesCTests : GameTest
         var ev = new List<string>();
         var t = Train(ev);
         Assert.Equal(Vector3.zero, t.transform.position);
+        var touch = new Touch { position = Scr(0, 0) };
+        Host.SetTouches(touch);
+        Host.Frame();
+        Host.SetTouches(touch, new Touch { fingerId = 1, position = Scr(0, 0) }); // a second finger on the body
+        Host.Frame();
+        Host.SetTouches();
+        Host.Frame();
+        Assert.Equal(new[] { "start", "end", "drop none" }, ev);
+        ev.Clear();
         // The finger drifts up 0.05 a step; the body stays on the path.
         for (int i = 0; i <= 4; i++)
             Mouse(i * 0.5f, i * 0.05f, true);
@@ -166,7 +172,7 @@ public class MiniGamesCTests : GameTest
     public void J39_PathTouchMove_LeavingThePathEndsTheDrag()
     {
         var ev = new List<string>();
-        var t = Train(ev);
+        var t = Train(ev, 8);
         Mouse(0, 0, true);
         Mouse(0.3f, 0.7f, true);
         Assert.Equal(new[] { "start", "end", "drop none" }, ev);
@@ -175,6 +181,9 @@ public class MiniGamesCTests : GameTest
         Mouse(2, 0.7f, false);
         Assert.Equal(0.3f, t.transform.position.x, 4);
         Assert.Equal(3, ev.Count);
+        for (int i = 0; i <= 9; i++)
+            Mouse(0.3f + i * 0.5f, 0, true);
+        Near(new Vector3(4.8f, 0, 0), t.transform.position); // four-unit segments are followed all along
     }
 
     [Fact]
@@ -413,6 +422,7 @@ public class MiniGamesCTests : GameTest
         sample.SetParent(mgr.transform);
         var leaf = Go("Leaf", typeof(Rigidbody2D), typeof(RigidBodyBhv));
         leaf.transform.SetParent(sample);
+        leaf.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         leaf.SetActive(false);
         var pool = new GameObject("Pool").transform;
         pool.SetParent(mgr.transform);
@@ -429,6 +439,7 @@ public class MiniGamesCTests : GameTest
         Assert.Equal(3, pool.childCount);
         foreach (Transform t in pool)
         {
+            Assert.Equal(RigidbodyType2D.Dynamic, t.GetComponent<Rigidbody2D>().bodyType); // pushed on the frame it spawns
             Assert.True(t.gameObject.activeSelf && Mathf.Abs(t.localPosition.x) <= 2 && Mathf.Abs(t.localPosition.y) <= 1);
         }
         Assert.InRange(obj.transform.position.x, 0.97f, 1.01f);
