@@ -105,12 +105,12 @@ public class PathTouchMove : MonoBehaviour
     }
 
     /// <summary>
-    /// Snaps pos onto the line from the nearest waypoint toward whichever neighbour is closer.
+    /// Snaps pos onto the line from the nearest waypoint toward the neighbour on pos's side of it.
     /// Example: nearest (0,0,0), neighbour (2,0,0), pos (0.5,1,0) gives (0.5,0,0).
     /// </summary>
     Vector3 FindPos(Vector3 pos)
     {
-        // At index 0 this stays MaxValue, so the next waypoint is always taken as the neighbour.
+        // At index 0 only the next waypoint can be the neighbour.
         float nearestPointDist = float.MaxValue;
         float nearestPointDist2 = float.MaxValue;
         int nearestPointIndex = 0;
@@ -141,8 +141,8 @@ public class PathTouchMove : MonoBehaviour
 
         if (nearestPointIndex < pathPoints.Length - 1)
         {
-            float anotherDist = pointDist[nearestPointIndex + 1];
-            if (anotherDist < nearestPointDist)
+            float towardNext = Vector3.Dot(pathPoints[nearestPointIndex + 1] - nearestPoint, pos - nearestPoint);
+            if (nearestPointIndex == 0 || towardNext > 0)
             {
                 anotherNearestPointIndex = nearestPointIndex + 1;
                 nearestPointDist = pointDist[anotherNearestPointIndex];

@@ -181,9 +181,11 @@ public class MiniGamesCTests : GameTest
         Mouse(2, 0.7f, false);
         Assert.Equal(0.3f, t.transform.position.x, 4);
         Assert.Equal(3, ev.Count);
+        t.targetPath.waypoints[1].position = Vector3.right;
+        t.SendMessage("Setup"); // a one-unit then a seven-unit segment
         for (int i = 0; i <= 9; i++)
-            Mouse(0.3f + i * 0.5f, 0, true);
-        Near(new Vector3(4.8f, 0, 0), t.transform.position); // four-unit segments are followed all along
+            Mouse(i * 0.5f, 0, true);
+        Near(new Vector3(4.5f, 0, 0), t.transform.position); // followed all along
     }
 
     [Fact]
