@@ -44,7 +44,6 @@ public class PathTouchMove : MonoBehaviour
     private Vector3[] gizmoPoints;
     private Vector3[] subdivPoints;
     private Vector3[] pathPoints;
-    private float[] pointDist;
 
     void Start()
     {
@@ -87,7 +86,6 @@ public class PathTouchMove : MonoBehaviour
     {
         //Get path points
         pathPoints = new Vector3[targetPath.waypoints.Length];
-        pointDist = new float[pathPoints.Length];
 
         for (int i = 0; i < targetPath.waypoints.Length; i++)
         {
@@ -110,8 +108,6 @@ public class PathTouchMove : MonoBehaviour
     /// </summary>
     Vector3 FindPos(Vector3 pos)
     {
-        // At index 0 only the next waypoint can be the neighbour.
-        float nearestPointDist = float.MaxValue;
         float nearestPointDist2 = float.MaxValue;
         int nearestPointIndex = 0;
         int anotherNearestPointIndex = 0;
@@ -121,9 +117,6 @@ public class PathTouchMove : MonoBehaviour
         for (int i = 0; i < pathPoints.Length; i++)
         {
             float sqrDist = (pos - pathPoints[i]).sqrMagnitude;
-            // Squared distances are cached so the two neighbours are compared without recomputing
-            // them.
-            pointDist[i] = sqrDist;
             if (sqrDist < nearestPointDist2)
             {
                 nearestPointDist2 = sqrDist;
@@ -135,17 +128,16 @@ public class PathTouchMove : MonoBehaviour
         if (nearestPointIndex > 0)
         {
             anotherNearestPointIndex = nearestPointIndex - 1;
-            nearestPointDist = pointDist[anotherNearestPointIndex];
             anotherNearestPoint = pathPoints[anotherNearestPointIndex];
         }
 
+        // At index 0 only the next waypoint can be the neighbour.
         if (nearestPointIndex < pathPoints.Length - 1)
         {
             float towardNext = Vector3.Dot(pathPoints[nearestPointIndex + 1] - nearestPoint, pos - nearestPoint);
             if (nearestPointIndex == 0 || towardNext > 0)
             {
                 anotherNearestPointIndex = nearestPointIndex + 1;
-                nearestPointDist = pointDist[anotherNearestPointIndex];
                 anotherNearestPoint = pathPoints[anotherNearestPointIndex];
             }
         }
