@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UiTip : MonoBehaviour
 {
-    private Sequence quenece;
+    private Sequence sequence;
     private Action onCompleteCallback;
     private float showTime;
     private void Awake()
@@ -45,17 +45,17 @@ public class UiTip : MonoBehaviour
         Vector2 offset = new Vector2(0, 50);
         // Timeline: scale in over 0.4 s with a fade-in from 0.25 s to 0.4 s, hold for showTime,
         // then rise 50 units while fading out over 0.3 s.
-        quenece = DOTween.Sequence();
-        quenece.Append(transform.DOScale(Vector3.zero, 0.4f).From().SetEase(Ease.OutBack));
-        quenece.Insert(0.25f, group.DOFade(0, 0.15f).From().SetEase(Ease.Linear));
+        sequence = DOTween.Sequence();
+        sequence.Append(transform.DOScale(Vector3.zero, 0.4f).From().SetEase(Ease.OutBack));
+        sequence.Insert(0.25f, group.DOFade(0, 0.15f).From().SetEase(Ease.Linear));
 
         print("Show Time>> " + showTime);
-        quenece.AppendInterval(showTime);
+        sequence.AppendInterval(showTime);
 
-        quenece.Append(rt.DOAnchorPos(rt.anchoredPosition + offset, 0.3f));
-        quenece.Join(group.DOFade(0, 0.3f));
+        sequence.Append(rt.DOAnchorPos(rt.anchoredPosition + offset, 0.3f));
+        sequence.Join(group.DOFade(0, 0.3f));
         
-        quenece.OnComplete(() =>
+        sequence.OnComplete(() =>
         {
             // Destroy takes effect at frame end, so the callback can still start the next tip
             // right away.
