@@ -1431,10 +1431,10 @@ public static class LuaCall
 
     public static  void RegScreenCheck(Transform trans,UnityAction enter,UnityAction exit)
     {
-        ScreenCheck rb = trans.GetComponent<ScreenCheck>();
-        if (rb)
+        ScreenCheck screenCheck = trans.GetComponent<ScreenCheck>();
+        if (screenCheck)
         {
-            rb.RegEvent(enter, exit);
+            screenCheck.RegEvent(enter, exit);
         }
     }
     public static void SceneCutLevelFade(UnityAction act, float time)
@@ -1542,10 +1542,10 @@ public static class LuaCall
     {
         if(trans!=null)
         {
-            ShowerDriver open = trans.GetComponent<ShowerDriver>();
-            if(open!=null)
+            ShowerDriver shower = trans.GetComponent<ShowerDriver>();
+            if(shower!=null)
             {
-                open.StartShower(cam.GetComponent<Camera>(), start);
+                shower.StartShower(cam.GetComponent<Camera>(), start);
             }
         }
     }
@@ -1554,10 +1554,10 @@ public static class LuaCall
     {
         if (trans != null)
         {
-            ShowerDriver open = trans.GetComponent<ShowerDriver>();
-            if (open != null)
+            ShowerDriver shower = trans.GetComponent<ShowerDriver>();
+            if (shower != null)
             {
-                open.Release();
+                shower.Release();
             }
         }
     }
@@ -1566,10 +1566,10 @@ public static class LuaCall
     {
         if (trans != null)
         {
-            TakeShower open = trans.GetComponent<TakeShower>();
-            if (open != null)
+            TakeShower takeShower = trans.GetComponent<TakeShower>();
+            if (takeShower != null)
             {
-                open.SetAction(cb,once);
+                takeShower.SetAction(cb,once);
             }
         }
     }
@@ -1578,11 +1578,11 @@ public static class LuaCall
     {
         if(eye!=null)
         {
-            Following open = eye.GetComponent<Following>();
-            if(open!=null)
+            Following following = eye.GetComponent<Following>();
+            if(following!=null)
             {
-                open.SetFollowActive(true);
-                open.SetTargetObj(target);
+                following.SetFollowActive(true);
+                following.SetTargetObj(target);
             }
         }
     }
@@ -1591,10 +1591,10 @@ public static class LuaCall
     {
         if (eye != null)
         {
-            Following open = eye.GetComponent<Following>();
-            if (open != null)
+            Following following = eye.GetComponent<Following>();
+            if (following != null)
             {
-                open.SetFollowActive(active);
+                following.SetFollowActive(active);
             }
         }
     }
@@ -1603,10 +1603,10 @@ public static class LuaCall
     {
         if(trans!=null)
         {
-            Spine.Unity.SkeletonAnimation open = trans.GetComponent<Spine.Unity.SkeletonAnimation>();
-            if(open!=null)
+            Spine.Unity.SkeletonAnimation skeletonAnimation = trans.GetComponent<Spine.Unity.SkeletonAnimation>();
+            if(skeletonAnimation!=null)
             {
-                open.skeleton.SetSkin(skinName);
+                skeletonAnimation.skeleton.SetSkin(skinName);
             }
         }
     }
@@ -1625,10 +1625,10 @@ public static class LuaCall
     {
         if(trans != null)
         {
-            ElasticMove open = trans.GetComponent<ElasticMove>();
-            if(open!=null)
+            ElasticMove elasticMove = trans.GetComponent<ElasticMove>();
+            if(elasticMove!=null)
             {
-                open.GoGoGo(org, target,ua);
+                elasticMove.GoGoGo(org, target,ua);
             }
         }
     }
@@ -1638,10 +1638,10 @@ public static class LuaCall
     {
         if (trans != null)
         {
-            CountDown open_ = trans.GetComponent<CountDown>();
-            if (open_ != null)
+            CountDown countDown = trans.GetComponent<CountDown>();
+            if (countDown != null)
             {
-                open_.StartCountDown(seconds,ua);
+                countDown.StartCountDown(seconds,ua);
             }
         }
 
@@ -1651,10 +1651,10 @@ public static class LuaCall
     {
         if(trans !=null)
         {
-            TMPro.TextMeshPro open = trans.GetComponent<TMPro.TextMeshPro>();
-            if(open != null)
+            TMPro.TextMeshPro textMeshPro = trans.GetComponent<TMPro.TextMeshPro>();
+            if(textMeshPro != null)
             {
-                open.text = content;
+                textMeshPro.text = content;
             }
         }
     }
@@ -1668,10 +1668,10 @@ public static class LuaCall
     {
         if (trans != null)
         {
-            MakeAniUnscaleTime open = trans.GetComponent<MakeAniUnscaleTime>();
-            if (open != null)
+            MakeAniUnscaleTime unscaleTime = trans.GetComponent<MakeAniUnscaleTime>();
+            if (unscaleTime != null)
             {
-                open.Play();
+                unscaleTime.Play();
             }
         }
     }
