@@ -87,7 +87,7 @@ public static class LuaCall
 
     public static void SendEvt(string eventType, object data)
     {
-        DDOLSingleton<EventMgr>.Instance.Send(eventType, (dynamic)data);
+        DDOLSingleton<EventMgr>.Instance.Send(eventType, data);
     }
 
     public static void UnRegAll(object callTarget)
@@ -273,7 +273,7 @@ public static class LuaCall
     public static Transform Clone(Transform obj , Transform parent)
     {
         GameObject cell = obj.gameObject;
-        GameObject go = GameObject.Instantiate(cell, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject go = GameObject.Instantiate(cell, Vector3.zero, Quaternion.identity);
         go.SetActive(true);
         if(parent != null)
         {
@@ -1476,7 +1476,7 @@ public static class LuaCall
         Camera component = cam.GetComponent<Camera>();
         if (component != null)
         {
-            Vector2 world = component.ViewportToWorldPoint((Vector2)new Vector2(x, y));
+            Vector2 world = component.ViewportToWorldPoint(new Vector2(x, y));
             Vector3 pos = new Vector3(world.x, world.y, trans.position.z);
             DoTw.DoMove(trans, pos,time,act);
         }
