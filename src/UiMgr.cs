@@ -269,9 +269,7 @@ public class UiMgr : MonoBehaviour
             Log.Warning("Canvas  Not Loaded!!!");
             return null;
         }
-        Transform ts = instance.Open(packName,name, key,fixOrder);
-      
-        return ts;
+        return instance.Open(packName,name, key,fixOrder);
     }
 
     public static void OpenMsgBox(string packName, string name, string key)
