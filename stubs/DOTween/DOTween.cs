@@ -44,9 +44,7 @@ namespace DG.Tweening
 
         public static Sequence Sequence()
         {
-            var s = new Sequence();
-            Add(s);
-            return s;
+            return Add(new Sequence());
         }
 
         // A tweener from the value read when it starts (or, after From(), from the given value) to the end value.
