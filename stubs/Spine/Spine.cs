@@ -181,7 +181,7 @@ namespace Spine
             Skin = newSkin;
         }
 
-        // Bones carry no pose in this stand-in (nothing is drawn), so there is nothing to reset.
+        // Bones carry no pose here (nothing is drawn), so there is nothing to reset.
         public void SetBonesToSetupPose()
         {
         }
