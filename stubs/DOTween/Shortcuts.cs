@@ -8,40 +8,40 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        internal static Vector3 L3(Vector3 a, Vector3 b, float k)
+        internal static Vector3 LerpVector3(Vector3 a, Vector3 b, float k)
         {
             return a + (b - a) * k;
         }
 
-        static Func<Vector3, Vector3, float, Vector3> V3(bool snapping)
+        static Func<Vector3, Vector3, float, Vector3> SnappingLerp(bool snapping)
         {
             if (!snapping)
-                return L3;
+                return LerpVector3;
             return (a, b, k) =>
             {
-                var v = L3(a, b, k);
+                var v = LerpVector3(a, b, k);
                 return new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
             };
         }
 
-        static float Lf(float a, float b, float k)
+        static float LerpFloat(float a, float b, float k)
         {
             return a + (b - a) * k;
         }
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return DOTween.Make(target, () => target.position, x => target.position = x, endValue, duration, V3(snapping));
+            return DOTween.Make(target, () => target.position, x => target.position = x, endValue, duration, SnappingLerp(snapping));
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return DOTween.Make(target, () => target.localPosition, x => target.localPosition = x, endValue, duration, V3(snapping));
+            return DOTween.Make(target, () => target.localPosition, x => target.localPosition = x, endValue, duration, SnappingLerp(snapping));
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.localScale, x => target.localScale = x, endValue, duration, L3);
+            return DOTween.Make(target, () => target.localScale, x => target.localScale = x, endValue, duration, LerpVector3);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -53,7 +53,7 @@ namespace DG.Tweening
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             Vector3 start = default(Vector3), delta = default(Vector3);
-            var t = DOTween.Make(target, () => 0f, k => target.rotation = Quaternion.Euler(L3(start, start + delta, k)), 1f, duration, Lf);
+            var t = DOTween.Make(target, () => 0f, k => target.rotation = Quaternion.Euler(LerpVector3(start, start + delta, k)), 1f, duration, LerpFloat);
             t.startup += () =>
             {
                 start = target.rotation.eulerAngles;
@@ -85,11 +85,11 @@ namespace DG.Tweening
             int jumps = Math.Max(1, numJumps);
             var t = DOTween.Make(target, () => 0f, k =>
             {
-                var p = L3(start, endValue, k);
+                var p = LerpVector3(start, endValue, k);
                 float s = k * jumps - (float)Math.Floor(k * jumps);
                 p.y += jumpPower * 4 * s * (1 - s);
                 target.position = p;
-            }, 1f, duration, Lf).SetEase(Ease.Linear);
+            }, 1f, duration, LerpFloat).SetEase(Ease.Linear);
             t.startup += () => start = target.position;
             var seq = DOTween.Sequence().Append(t);
             seq.target = target;
@@ -107,8 +107,8 @@ namespace DG.Tweening
             {
                 float x = k * (pts.Length - 1);
                 int i = Math.Min((int)x, pts.Length - 2);
-                target.localRotation = start * Quaternion.Euler(L3(pts[i], pts[i + 1], x - i));
-            }, 1f, duration, Lf).SetEase(Ease.Linear);
+                target.localRotation = start * Quaternion.Euler(LerpVector3(pts[i], pts[i + 1], x - i));
+            }, 1f, duration, LerpFloat).SetEase(Ease.Linear);
             t.startup += () =>
             {
                 start = target.localRotation;
@@ -137,7 +137,7 @@ namespace DG.Tweening
         // waypoint is already there), firing OnWaypointChange for each waypoint index reached.
         static Tweener PathTween(Transform target, Vector3[] wps, float duration, PathType type, Func<Vector3> get, Action<Vector3> set)
         {
-            const int S = 10;
+            const int SamplesPerSegment = 10;
             Vector3[] pts = null;
             float[] lens = null;
             int lastWp = -1;
@@ -149,8 +149,8 @@ namespace DG.Tweening
                 while (j < lens.Length - 2 && lens[j + 1] <= d)
                     j++;
                 float seg = lens[j + 1] - lens[j];
-                set(seg > 0 ? L3(pts[j], pts[j + 1], (d - lens[j]) / seg) : pts[j + 1]);
-                int wp = k >= 1 ? (lens.Length - 1) / S : j / S;
+                set(seg > 0 ? LerpVector3(pts[j], pts[j + 1], (d - lens[j]) / seg) : pts[j + 1]);
+                int wp = k >= 1 ? (lens.Length - 1) / SamplesPerSegment : j / SamplesPerSegment;
                 for (; lastWp < wp; lastWp++)
                 {
                     if (t.onWaypointChange != null && t.active)
@@ -159,7 +159,7 @@ namespace DG.Tweening
                         Tween.Call(() => t.onWaypointChange(w));
                     }
                 }
-            }, 1f, duration, Lf);
+            }, 1f, duration, LerpFloat);
             t.startup += () =>
             {
                 var way = new List<Vector3>(wps);
@@ -169,15 +169,15 @@ namespace DG.Tweening
                 if (way.Count == 1)
                     way.Add(cur);
                 int segs = way.Count - 1;
-                pts = new Vector3[segs * S + 1];
+                pts = new Vector3[segs * SamplesPerSegment + 1];
                 lens = new float[pts.Length];
                 for (int i = 0; i < pts.Length; i++)
                 {
-                    int s = Math.Min(i / S, segs - 1);
-                    float u = (i - s * S) / (float)S;
+                    int s = Math.Min(i / SamplesPerSegment, segs - 1);
+                    float u = (i - s * SamplesPerSegment) / (float)SamplesPerSegment;
                     Vector3 p1 = way[s], p2 = way[s + 1];
                     if (type == PathType.Linear)
-                        pts[i] = L3(p1, p2, u);
+                        pts[i] = LerpVector3(p1, p2, u);
                     else
                     {
                         Vector3 p0 = way[Math.Max(s - 1, 0)], p3 = way[Math.Min(s + 2, segs)];
@@ -192,7 +192,7 @@ namespace DG.Tweening
 
         public static Tweener DOOrthoSize(this Camera target, float endValue, float duration)
         {
-            return DOTween.Make(target, () => target.orthographicSize, x => target.orthographicSize = x, endValue, duration, Lf);
+            return DOTween.Make(target, () => target.orthographicSize, x => target.orthographicSize = x, endValue, duration, LerpFloat);
         }
 
         public static int DOKill(this Component target, bool complete = false)
@@ -202,42 +202,42 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return DOTween.Make(target, () => target.alpha, x => target.alpha = x, endValue, duration, Lf);
+            return DOTween.Make(target, () => target.alpha, x => target.alpha = x, endValue, duration, LerpFloat);
         }
 
-        static Color Lc(Color a, Color b, float k)
+        static Color LerpColor(Color a, Color b, float k)
         {
             return a + (b - a) * k;
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
-            return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, Lc);
+            return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, LerpColor);
         }
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
         {
-            return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, Lc);
+            return DOTween.Make(target, () => target.color, x => target.color = x, endValue, duration, LerpColor);
         }
 
-        static Vector2 L2(Vector2 a, Vector2 b, float k)
+        static Vector2 LerpVector2(Vector2 a, Vector2 b, float k)
         {
             return a + (b - a) * k;
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration, L2);
+            return DOTween.Make(target, () => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration, LerpVector2);
         }
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
         {
-            return DOTween.Make(target, () => target.anchoredPosition.x, x => target.anchoredPosition = new Vector2(x, target.anchoredPosition.y), endValue, duration, Lf);
+            return DOTween.Make(target, () => target.anchoredPosition.x, x => target.anchoredPosition = new Vector2(x, target.anchoredPosition.y), endValue, duration, LerpFloat);
         }
 
         public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.sizeDelta, x => target.sizeDelta = x, endValue, duration, L2);
+            return DOTween.Make(target, () => target.sizeDelta, x => target.sizeDelta = x, endValue, duration, LerpVector2);
         }
     }
 }
