@@ -53,8 +53,6 @@ public class HttpLoader : Singleton<HttpLoader>
         // The task stays in the list until after the await, so the queue is never empty while a
         // load runs and new requests never start a second loop.
         var task = taskList.First();
-        byte[] content = null;
-        string tmpMd5 = String.Empty;
         Message msg = CreateMsg(task.Url);
         msg.Add("Status", HttpLoaderCode.Ok);
         await Task.Run(() => _download(task, msg));
