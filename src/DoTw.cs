@@ -86,14 +86,12 @@ public static class DoTw
 
             return txt.DOColor(new Color(txt.color.r, txt.color.g, txt.color.b,end),time).SetEase(Ease.InQuart).OnComplete(()=>{if(act != null) act?.Invoke();});
         }
-        SkeletonGraphic sp6 = trans.GetComponent<SkeletonGraphic>();
-        SkeletonAnimation sp6a = trans.GetComponent<SkeletonAnimation>();
-        if(sp6a != null)
+        SkeletonAnimation skeletonAnimation = trans.GetComponent<SkeletonAnimation>();
+        if(skeletonAnimation != null)
         {
-            var ske = sp6a;
-            ske.skeleton.A = start;
-            return DOTween.To(()=> ske.skeleton.A,
-                        x=> ske.skeleton.A = x,  end,time).OnComplete(()=>{if(act != null) act?.Invoke();}); ;
+            skeletonAnimation.skeleton.A = start;
+            return DOTween.To(()=> skeletonAnimation.skeleton.A,
+                        x=> skeletonAnimation.skeleton.A = x,  end,time).OnComplete(()=>{if(act != null) act?.Invoke();}); ;
 
         }
         var fad = trans.GetComponent<FadeModel>();
