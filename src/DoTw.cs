@@ -131,9 +131,9 @@ public static class DoTw
     public static void DoJumpAttach(Transform ts,Transform dst,float height,float time,bool attach = true,UnityAction act = null)
     {
         Vector3 mid = (dst.position + ts.position) / 2.0f;
-        Vector3 heigh = new Vector3(mid.x,mid.y + height,mid.z);
+        Vector3 peak = new Vector3(mid.x,mid.y + height,mid.z);
         var tws = ts.DOPath(
-            new [] { ts.position, heigh,dst.position},
+            new [] { ts.position, peak,dst.position},
             time,PathType.CatmullRom, PathMode.Full3D
         ).OnComplete(()=>{if(attach) ts.SetParent(dst); if(act != null) act?.Invoke();}).SetEase(Ease.InCubic);
         
@@ -168,9 +168,9 @@ public static class DoTw
         });
 
         var val = npath[1] - ts.localPosition;
-        Quaternion quad = Quaternion.FromToRotation(Vector3.right,val);
+        Quaternion startRotation = Quaternion.FromToRotation(Vector3.right,val);
 
-        ts.DOLocalRotateQuaternion(quad, 0.1f);
+        ts.DOLocalRotateQuaternion(startRotation, 0.1f);
 
         tw.OnComplete(()=>{
         if(act!=null)
@@ -220,9 +220,9 @@ public static class DoTw
     {
         if(ts != null)
         {
-            var desc = ts.localScale * end;
+            var destScale = ts.localScale * end;
             ts.localScale = ts.localScale * start;
-            ts.DOScale(desc,time).OnComplete(()=>{if(act != null) act?.Invoke();});
+            ts.DOScale(destScale,time).OnComplete(()=>{if(act != null) act?.Invoke();});
         }
     }
 
@@ -344,8 +344,8 @@ public static class DoTw
         var spr = nd.GetComponent<SpriteRenderer>();
         if(spr)
         {
-            var ts = new Vector2(spr.size.x,val);
-            DOTween.To(() => spr.size, x => spr.size = x, ts, time);
+            var targetSize = new Vector2(spr.size.x,val);
+            DOTween.To(() => spr.size, x => spr.size = x, targetSize, time);
         }
     }
     public static void DoProressX(Transform nd,float val,float time = 0.2f)
@@ -353,8 +353,8 @@ public static class DoTw
         var spr = nd.GetComponent<SpriteRenderer>();
         if(spr)
         {
-            var ts = new Vector2(val,spr.size.y);
-            DOTween.To(() => spr.size, x => spr.size = x, ts, time);
+            var targetSize = new Vector2(val,spr.size.y);
+            DOTween.To(() => spr.size, x => spr.size = x, targetSize, time);
         }
     }
 
