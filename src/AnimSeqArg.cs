@@ -24,12 +24,12 @@ public class AnimData
     public bool loop;
     public UnityActionEx act;
     public bool running = false;
-    public AnimData(string nm,float dl,bool lp,UnityActionEx at)
+    public AnimData(string name,float delay,bool loop,UnityActionEx act)
     {
-        this.name = nm;
-        this.delay = dl;
-        this.loop = lp;
-        this.act = at;
+        this.name = name;
+        this.delay = delay;
+        this.loop = loop;
+        this.act = act;
     }
 }
 
@@ -58,11 +58,11 @@ public class LuaAnimData
     public bool loop;
     public UnityActionExWithTar act;
     public bool running = false;
-    public LuaAnimData(string nm,float dl,bool lp,UnityActionExWithTar at)
+    public LuaAnimData(string name,float delay,bool loop,UnityActionExWithTar act)
     {
-        this.name = nm;
-        this.delay = dl;
-        this.loop = lp;
-        this.act = at;
+        this.name = name;
+        this.delay = delay;
+        this.loop = loop;
+        this.act = act;
     }
 }
