@@ -42,7 +42,7 @@ public class AlphaChanger : MonoBehaviour
         }
     }
 
-    private float mT, speed;
+    private float targetAlpha, speed;
     private bool changing;
 
     void Update()
@@ -52,16 +52,16 @@ public class AlphaChanger : MonoBehaviour
             switch (changeType)
             {
                 case ChangeObjType.Spine:
-                    sa.skeleton.A = Mathf.MoveTowards(sa.skeleton.A, mT, (speed * Time.deltaTime));
+                    sa.skeleton.A = Mathf.MoveTowards(sa.skeleton.A, targetAlpha, (speed * Time.deltaTime));
                     break;
                 case ChangeObjType.Image:
                     var ic = new Color(img.color.r, img.color.g, img.color.b,
-                        Mathf.MoveTowards(img.color.a, mT, speed * Time.deltaTime));
+                        Mathf.MoveTowards(img.color.a, targetAlpha, speed * Time.deltaTime));
                     img.color = ic;
                     break;
                 case ChangeObjType.SpriteRender:
                     Color color = new Color(sr.color.r, sr.color.g, sr.color.b,
-                        Mathf.MoveTowards(sr.color.a, mT, speed * Time.deltaTime));
+                        Mathf.MoveTowards(sr.color.a, targetAlpha, speed * Time.deltaTime));
                     sr.color = color;
                     break;
             }
@@ -84,7 +84,7 @@ public class AlphaChanger : MonoBehaviour
                 break;
         }
 
-        mT = to;
+        targetAlpha = to;
         speed = Mathf.Abs(to - from) / time;
     }
 }

@@ -22,14 +22,14 @@ public class SpineAlphaChanger : MonoBehaviour
         }
     }
 
-    private float mT, speed;
+    private float targetAlpha, speed;
     private bool changing;
 
     void Update()
     {
         if (changing)
         {
-            sa.skeleton.A = Mathf.MoveTowards(sa.skeleton.A, mT, (speed * Time.deltaTime));
+            sa.skeleton.A = Mathf.MoveTowards(sa.skeleton.A, targetAlpha, (speed * Time.deltaTime));
         }
     }
 
@@ -37,7 +37,7 @@ public class SpineAlphaChanger : MonoBehaviour
     {
         changing = true;
         sa.skeleton.A = from;
-        mT = to;
+        targetAlpha = to;
         speed = Mathf.Abs(to - from) / time;
     }
 }
