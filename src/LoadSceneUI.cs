@@ -10,14 +10,14 @@ public class LoadSceneUI : MonoBehaviour
     public List<RectTransform> Lemons;
     public RectTransform Monkey;
     public SkeletonGraphic skeletonAnimation;
-    private Vector2 monkeyOrgX;
+    private Vector2 monkeyOrgPos;
 
     private float lemonOrgTimer;
 
     void Awake()
     {
         lemonOrgTimer = lemonTimer;
-        monkeyOrgX = Monkey.anchoredPosition;
+        monkeyOrgPos = Monkey.anchoredPosition;
     }
 
     void OnEnable()
@@ -38,7 +38,7 @@ public class LoadSceneUI : MonoBehaviour
         v = (Lemons[1].anchoredPosition.x - Lemons[0].anchoredPosition.x) / aniTime;
         lemonIndex = 0;
         lemonTimer = lemonOrgTimer;
-        Monkey.anchoredPosition = monkeyOrgX;
+        Monkey.anchoredPosition = monkeyOrgPos;
         if (skeletonAnimation.AnimationState != null)
         {
             skeletonAnimation.AnimationState.SetAnimation(1, "stand", true);
