@@ -34,9 +34,9 @@ public class BackgroundRoll : MonoBehaviour
 	void Update ()
 	{
 		//利用时间插补处理,返回一个实际距离
-		float newPosition = Mathf.Repeat (Time.time * Speed, RepeatDis);
-		Vector3 moveDistance = Horizontal ? Vector3.right : Vector3.up;
+		float distance = Mathf.Repeat (Time.time * Speed, RepeatDis);
+		Vector3 moveDirection = Horizontal ? Vector3.right : Vector3.up;
 		//空间坐标位置插值算法
-		thisT.localPosition = startPosition + moveDistance * newPosition;
+		thisT.localPosition = startPosition + moveDirection * distance;
 	}
 }
