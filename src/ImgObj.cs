@@ -98,8 +98,8 @@ public class ImgObj : MonoBehaviour
             }
             else
             {
-                Vector3 wPos = GetCamera().WorldToScreenPoint(transform.position);
-                if ((wPos - Input.mousePosition).magnitude < 50)
+                Vector3 screenPos = GetCamera().WorldToScreenPoint(transform.position);
+                if ((screenPos - Input.mousePosition).magnitude < 50)
                 {
                     Act?.Invoke();
                     TouchActive = false;
