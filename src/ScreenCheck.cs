@@ -35,9 +35,9 @@ public class ScreenCheck : MonoBehaviour {
     void Update () {
         if (Render == null)
             return;
-        var screen = Render.IsVisibleFrom(GetCamera());
-        if (screen != IsInScreen) {
-            IsInScreen = screen;
+        var visible = Render.IsVisibleFrom(GetCamera());
+        if (visible != IsInScreen) {
+            IsInScreen = visible;
             if (IsInScreen) {
                 EnterAct?.Invoke();
             } else {
