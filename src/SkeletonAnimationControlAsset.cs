@@ -26,14 +26,14 @@ public class SkeletonAnimationControlAsset : PlayableAsset
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
         var playable = ScriptPlayable<SkeletonAnimationControlBehaviour>.Create(graph);
-        var sacb = playable.GetBehaviour();
+        var behaviour = playable.GetBehaviour();
         // Resolved through the graph's resolver from the director's exposed references, not from
         // the track binding.
-        sacb.skeletonAnimation = sacb.skeletonAnimation == null ? skeletonAnimation.Resolve(graph.GetResolver()) : sacb.skeletonAnimation;
-        sacb.track = track;
-        sacb.animationName = animationName;
-        sacb.loop = loop;
-        sacb.clearTrack = clearTrack;
+        behaviour.skeletonAnimation = behaviour.skeletonAnimation == null ? skeletonAnimation.Resolve(graph.GetResolver()) : behaviour.skeletonAnimation;
+        behaviour.track = track;
+        behaviour.animationName = animationName;
+        behaviour.loop = loop;
+        behaviour.clearTrack = clearTrack;
         return playable;
     }
 }
