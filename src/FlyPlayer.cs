@@ -62,23 +62,23 @@ public class FlyPlayer : MonoBehaviour {
         // outright and costs the player one hp.
         if (collision.gameObject.ToString().IndexOf("Poulpi") >= 0)
         {
-            bool isEN = false;
+            bool hitEnemy = false;
             var enemy = collision.gameObject.GetComponent<FlyEnemy>();
             if (enemy != null)
             {
-                var EH = enemy.GetComponent<FlyHealth>();
-                if (EH != null)
+                var enemyHealth = enemy.GetComponent<FlyHealth>();
+                if (enemyHealth != null)
                 {
-                    EH.Damage(EH.hp);
+                    enemyHealth.Damage(enemyHealth.hp);
                 }
-                isEN = true;
+                hitEnemy = true;
             }
-            if (isEN)
+            if (hitEnemy)
             { 
-                var h = GetComponent<FlyHealth>();
-                if (h != null)
+                var health = GetComponent<FlyHealth>();
+                if (health != null)
                 { 
-                    h.Damage(1);
+                    health.Damage(1);
                 }
             }
         }
