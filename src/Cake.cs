@@ -30,7 +30,7 @@ public class Cake : MonoBehaviour
     [Tooltip("逃跑动画名")]
     public string walkAnim;
 
-    private GameObject cirCleEff;
+    private GameObject circleEff;
     private SkeletonAnimation skAnim;
     private bool escaping;
 
@@ -40,11 +40,11 @@ public class Cake : MonoBehaviour
     /// </summary>
     public static Cake CreateCake(Transform prefab, Transform parent, Vector3 pos, bool canEat)
     {
-        Cake comcake = DDOLSingleton<ObjectPoolManager>.Instance.Spawn(prefab, new Vector3(-10000,0,0), Quaternion.identity, parent).GetComponent<Cake>();
-        comcake.transform.position = comcake.mainPlayer.position + pos;
-        comcake.canEat = canEat;
-        comcake.gameObject.SetActive(true);
-        return comcake;
+        Cake cake = DDOLSingleton<ObjectPoolManager>.Instance.Spawn(prefab, new Vector3(-10000,0,0), Quaternion.identity, parent).GetComponent<Cake>();
+        cake.transform.position = cake.mainPlayer.position + pos;
+        cake.canEat = canEat;
+        cake.gameObject.SetActive(true);
+        return cake;
     }
 
     private void Awake()
@@ -54,15 +54,15 @@ public class Cake : MonoBehaviour
         // none.
         if (transform.childCount > 1)
         {
-            cirCleEff = transform.GetChild(1).gameObject;
+            circleEff = transform.GetChild(1).gameObject;
         }
     }
 
     void OnEnable()
     {
-        if (cirCleEff != null)
+        if (circleEff != null)
         { 
-            cirCleEff.SetActive(true);
+            circleEff.SetActive(true);
         }
         // Eaten cakes come back to the pool shrunk, so scale is reset on every enable.
         this.transform.localScale = Vector3.one;
@@ -75,9 +75,9 @@ public class Cake : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (cirCleEff!=null)
+        if (circleEff!=null)
         {
-            cirCleEff.gameObject.SetActive(true);
+            circleEff.gameObject.SetActive(true);
         }
         // Only contact with mainPlayer while canEat counts. NotEat cakes just report EvtEat.
         // Surprise hides at once. Others shrink into the player over 0.5 s, then return to the
@@ -127,20 +127,20 @@ public class Cake : MonoBehaviour
             LuaCall.PlayAnimAppend(skAnim.transform, walkAnim, 0f, -1, null, true);
         }
        // The destination lies three times the player-to-cake offset beyond the cake.
-       var dist = transform.position + (transform.position - mainPlayer.position) * 3;
-      var distM= new Vector2(dist.x - transform.localPosition.x, dist.y - transform.localPosition.y);
-       var t= distM.magnitude/ escapeSpeed/5;
+       var target = transform.position + (transform.position - mainPlayer.position) * 3;
+      var toTarget= new Vector2(target.x - transform.localPosition.x, target.y - transform.localPosition.y);
+       var duration= toTarget.magnitude/ escapeSpeed/5;
         // The escape lasts that distance over five times escapeSpeed, so a larger value is faster.
-        transform.DOMove(dist, t).OnComplete(() =>
+        transform.DOMove(target, duration).OnComplete(() =>
         {
             UnSpwanSelf();
         });
     }
     private void OpenEye()
     {
-        if (cirCleEff != null)
+        if (circleEff != null)
         {
-            cirCleEff.SetActive(false);
+            circleEff.SetActive(false);
         }
         Escape(null);
     }
