@@ -5,13 +5,13 @@ public class CloseSub : MonoBehaviour
 {
     public void SetClickCB(Action cb)
     {
-        m_wasClicked = cb;
+        m_clickCallback = cb;
     }
 
-    private Action m_wasClicked;
+    private Action m_clickCallback;
 
     private void OnMouseDown()
     {
-        m_wasClicked?.Invoke();
+        m_clickCallback?.Invoke();
     }
 }
