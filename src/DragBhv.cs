@@ -28,7 +28,6 @@ public class DragBhv : MonoBehaviour, IBeginDragHandler,
 			return;
 		if (optEvents.ContainsKey(name))
 		{
-			CallBackFun m = optEvents[name];
 			optEvents.Remove(name);
 		}
 		if (null != act)

@@ -38,7 +38,6 @@ public class LevelOneOpen : MonoBehaviour
         yield return null;
 
         int i = 0;
-        var pos = climMonkey.transform.position;
         next = 0;
 
 
