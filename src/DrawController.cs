@@ -97,12 +97,12 @@ public class DrawController : MonoBehaviour
     public void SetNumer(int number)
     {
         this.number = number;
-        Transform ways = transform.Find("Ways/W" + number);
-        this.ways = new RectTransform[ways.childCount];
-        check = new bool[ways.childCount];
-        for (int i = 0; i < ways.childCount; i++)
+        Transform wayRoot = transform.Find("Ways/W" + number);
+        this.ways = new RectTransform[wayRoot.childCount];
+        check = new bool[wayRoot.childCount];
+        for (int i = 0; i < wayRoot.childCount; i++)
         {
-            this.ways[i] = ways.GetChild(i) as RectTransform;
+            this.ways[i] = wayRoot.GetChild(i) as RectTransform;
         }
     }
 

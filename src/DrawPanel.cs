@@ -223,8 +223,8 @@ public class DrawPanel : MonoBehaviour
                 if (IsUGUI)
                 {
                     RectTransform drawT = draw as RectTransform;
-                    Vector2 drag = new Vector2(dis + 20, drawT.sizeDelta.y);
-                    drawT.DOSizeDelta(drag, 0);
+                    Vector2 size = new Vector2(dis + 20, drawT.sizeDelta.y);
+                    drawT.DOSizeDelta(size, 0);
                 }
                 else
                 {
@@ -303,22 +303,22 @@ public class DrawPanel : MonoBehaviour
                 if (downDectect && MouseDownFingerId == -1)
                 {
                     CurPonitId = 0;
-                    Transform tmp = CurWay.GetChild(CurPonitId);
+                    Transform wayPoint = CurWay.GetChild(CurPonitId);
                     Vector2 pos;
-                    if (CheckPointRange(tmp, m_Position, CheckRangeInit, out pos))
+                    if (CheckPointRange(wayPoint, m_Position, CheckRangeInit, out pos))
                     {
                         MouseDownFingerId = touchItem.fingerId;
                         CurPonitId++;
-                        CreateDrawImage(tmp);
+                        CreateDrawImage(wayPoint);
                     }
                 }
                 else if (downDectect && CurPonitId >= 0 && CurPonitId < CurWay.childCount)
                 {
-                    Transform tmp = CurWay.GetChild(CurPonitId);
+                    Transform wayPoint = CurWay.GetChild(CurPonitId);
                     Vector2 pos;
-                    if (CheckPointRange(tmp, m_Position, CheckRange, out pos))
+                    if (CheckPointRange(wayPoint, m_Position, CheckRange, out pos))
                     {
-                        CreateDrawImage(tmp);
+                        CreateDrawImage(wayPoint);
                         CurPonitId++;
                         if (CurPonitId >= CurWay.childCount)
                         {
@@ -345,12 +345,12 @@ public class DrawPanel : MonoBehaviour
         else if (Input.GetMouseButtonDown(0))
         {
             CurPonitId = 0;
-            Transform tmp = CurWay.GetChild(CurPonitId);
+            Transform wayPoint = CurWay.GetChild(CurPonitId);
             Vector2 pos;
-            if (CheckPointRange(tmp, Input.mousePosition, CheckRangeInit, out pos))
+            if (CheckPointRange(wayPoint, Input.mousePosition, CheckRangeInit, out pos))
             {
                 MouseDownFingerId = 1;
-                CreateDrawImage(tmp);
+                CreateDrawImage(wayPoint);
                 CurPonitId++;
             }
         }
@@ -358,11 +358,11 @@ public class DrawPanel : MonoBehaviour
         {
             if (MouseDownFingerId == 1 && CurPonitId >= 0 && CurPonitId < CurWay.childCount)
             {
-                Transform tmp = CurWay.GetChild(CurPonitId);
+                Transform wayPoint = CurWay.GetChild(CurPonitId);
                 Vector2 pos;
-                if (CheckPointRange(tmp, Input.mousePosition, CheckRange, out pos))
+                if (CheckPointRange(wayPoint, Input.mousePosition, CheckRange, out pos))
                 {
-                    CreateDrawImage(tmp);
+                    CreateDrawImage(wayPoint);
                     CurPonitId++;
                 }
             }

@@ -42,16 +42,16 @@ public class GuideForWrite : MonoBehaviour
         var length = Mathf.Min(stopIndex + 1, GuidePoints.Count);
         for (int i = startIndex; i < length; i++)
         {
-            var tmp = GuidePoints[i];
-            tmp.localScale = Vector3.one * orgScale;
+            var point = GuidePoints[i];
+            point.localScale = Vector3.one * orgScale;
 
             //每个星星的动画，都为 orgScale - targetScale - orgScale
             StartCoroutine(DelayDo(spaceTime*(i-startIndex), () => {
 
-                tmp.DOScale(Vector3.one * targetScale,lastTime/2);
+                point.DOScale(Vector3.one * targetScale,lastTime/2);
 
                 StartCoroutine(DelayDo(lastTime/2,()=>{
-                    tmp.DOScale(Vector3.one * orgScale,lastTime/2);
+                    point.DOScale(Vector3.one * orgScale,lastTime/2);
 
                 }));
                 
