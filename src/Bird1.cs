@@ -211,16 +211,16 @@ public class Bird1 : MonoBehaviour
         float dis = Vector3.Distance(gameObject.transform.position,catapultLineRight.transform.position);
         // Width shrinks as the pull grows, kept between 0.15 and 0.3. Distance 3 gives 0.2, and 4
         // gives 0.1, clamped to 0.15.
-        float d = 0.5f - dis/10;
-        if (d>0.3)
+        float width = 0.5f - dis/10;
+        if (width>0.3)
         {
-            d = 0.3f;
+            width = 0.3f;
         }
-        if(d<0.15){
-            d = 0.15f;
+        if(width<0.15){
+            width = 0.15f;
         }
-        catapultLineLeft.SetWidth(d,d);
-        catapultLineRight.SetWidth(d,d);
+        catapultLineLeft.SetWidth(width,width);
+        catapultLineRight.SetWidth(width,width);
     }
 
     /// <summary>

@@ -28,12 +28,12 @@ public class FollowNode : MonoBehaviour
         transform.position -= parentCurPos - parentLastPos;
         
         var target = parentCurPos + orgOffset;
-        var target2 = new Vector3(
+        var followTarget = new Vector3(
             FreezeX ? transform.position.x : target.x, 
             FreezeY ? transform.position.y : target.y, 
             FreezeZ ? transform.position.z : target.z);
         
-        transform.position = Vector3.Lerp(transform.position, target2, Time.deltaTime * speed);
+        transform.position = Vector3.Lerp(transform.position, followTarget, Time.deltaTime * speed);
 
         parentLastPos = parentCurPos;
     }

@@ -51,7 +51,7 @@ public class LevelOneRec : MonoBehaviour
     }
 
     Coroutine cSup = null;
-    bool s = false;
+    bool continueRequested = false;
 
     IEnumerator Sup()
     {
@@ -82,7 +82,7 @@ public class LevelOneRec : MonoBehaviour
 
         cSup = null;
 
-        while(!s)
+        while(!continueRequested)
         {
             yield return new WaitForSeconds(1);
         }
@@ -98,6 +98,6 @@ public class LevelOneRec : MonoBehaviour
             GameObject.Find("sicon").SetActive(false);
             return;
         }
-        s = true;
+        continueRequested = true;
     }
 }
