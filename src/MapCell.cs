@@ -60,8 +60,7 @@ public class MapCell
         // The distance is stored after the shift so a jump is not read as moving away on the next
         // frame. Without a scene camera, the distance stays zero and nothing moves.
         Vector3 disNew = CameraDistance;
-        var a = disNew;
-        lastX = a.x;
-        lastY = a.y;
+        lastX = disNew.x;
+        lastY = disNew.y;
     }
 }

@@ -51,8 +51,7 @@ public class MazeMove : MonoBehaviour
     /// </summary>
     public void AutoMove(Transform trans, UnityActionEx act, object target)
     {
-        MazeWayPoint curP = trans.GetComponent<MazeWayPoint>();
-        targetPoint = curPoint = curP;
+        targetPoint = curPoint = trans.GetComponent<MazeWayPoint>();
         targetPos = trans.position;
         autoMoveCall = act;
         autoMoveCallTar = target;

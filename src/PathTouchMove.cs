@@ -157,8 +157,7 @@ public class PathTouchMove : MonoBehaviour
         // Uses the shared buffer of 10 and passes only the first hit. onDrop gets null when
         // nothing overlaps, so listeners must accept null.
         int count = coll.OverlapCollider(filter, colliders);
-        int l = count;
-        if(l > 0)
+        if(count > 0)
         {
             onDrop?.Invoke(colliders[0].gameObject);
         }

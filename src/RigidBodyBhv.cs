@@ -50,12 +50,10 @@ public class RigidBodyBhv : MonoBehaviour {
             collEvents = new Dictionary<string, CallBackFun>();
         }
         if (collEvents.Keys.Contains(name)) {
-            var v = collEvents[name];
             collEvents.Remove(name);
         }
         if (act != null) {
-            var res = new CallBackFun(act, once);
-            collEvents.Add(name, res);
+            collEvents.Add(name, new CallBackFun(act, once));
         }
     }
 

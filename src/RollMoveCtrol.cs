@@ -43,7 +43,6 @@ public class RollMoveCtrol : MonoBehaviour
             var dis = GetCamera().WorldToScreenPoint(this.transform.position);
 			// Uses the object's own screen depth so the touch maps onto its plane.
 			ControlPos = GetCamera().ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, dis.z));
-            Vector3 _dir = ControlPos - transform.position;
             TargetPos = Vector3.zero;
             // Vector3.zero means "no target", so a touch landing exactly on the world origin sets
             // none.

@@ -198,7 +198,7 @@ public class TwoFish : MonoBehaviour
         DoSwimAnim();
         SetRandomPos();
         tarPos.Set(moveMaxX, tarPos.y, 0);
-        float time = ResetTween() / escapeSpeed;
+        ResetTween();
 
         SwimToNextPos(escapeSpeed/2, () =>
         {
