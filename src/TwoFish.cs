@@ -134,7 +134,7 @@ public class TwoFish : MonoBehaviour
                 StartSwim();
                 break;
             case EFishState.Flow:
-                StarFlow();
+                StartFlow();
                 break;
             case EFishState.Catching:
                 StartCatch();
@@ -208,7 +208,7 @@ public class TwoFish : MonoBehaviour
         });
     }
 
-    void StarFlow()
+    void StartFlow()
     {
         DoSwimAnim();
         transform.GetComponentInChildren<Animation>().Play(swinAnimName);
@@ -297,13 +297,12 @@ public class TwoFish : MonoBehaviour
 
     void SetRandomPos()
     {
-        System.Random ran = random;
-        double x = ran.NextDouble();
-        double _x = ((moveMaxX) * 2) * x - moveMaxX;
+        double rx = random.NextDouble();
+        double x = ((moveMaxX) * 2) * rx - moveMaxX;
 
-        double _y = ran.NextDouble();
-        double __y = (moveMaxY - moveMinY) * _y + moveMinY;
-        tarPos.Set((float)_x, (float)__y, 0); ;
+        double ry = random.NextDouble();
+        double y = (moveMaxY - moveMinY) * ry + moveMinY;
+        tarPos.Set((float)x, (float)y, 0);
     }
 
     void UpdateAngleAndMoveDelta()
