@@ -17,10 +17,10 @@ public class LineAutoUpLayout : MonoBehaviour
         {
             for (int i = 0; i < transform.childCount; i++)
             {
-                var tmp = transform.GetChild(i);
-                tmp.DOLocalMove(new Vector3(-CellSize.x/2,-i*CellSize.y - CellSize.y/2),0.3f).OnComplete(()=>{
+                var child = transform.GetChild(i);
+                child.DOLocalMove(new Vector3(-CellSize.x/2,-i*CellSize.y - CellSize.y/2),0.3f).OnComplete(()=>{
 
-                    var dragBhv = tmp.GetComponent<DragBhv>();
+                    var dragBhv = child.GetComponent<DragBhv>();
                     if(dragBhv){
                         dragBhv.RefreshPos();
                     }

@@ -142,9 +142,9 @@ public class PathTouchMove : MonoBehaviour
             }
         }
 
-        var tempPoint = (anotherNearestPoint - nearestPoint).normalized;
-        var proj = Vector3.Dot(tempPoint, pos - nearestPoint);
-        return nearestPoint + tempPoint * Mathf.Clamp(proj, 0, (anotherNearestPoint - nearestPoint).magnitude);
+        var direction = (anotherNearestPoint - nearestPoint).normalized;
+        var proj = Vector3.Dot(direction, pos - nearestPoint);
+        return nearestPoint + direction * Mathf.Clamp(proj, 0, (anotherNearestPoint - nearestPoint).magnitude);
     }
 
     public void OverlapCheck()

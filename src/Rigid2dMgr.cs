@@ -34,8 +34,8 @@ public class Rigid2dMgr : MonoBehaviour
             Transform trans = Instantiate(Sample.GetChild(Random.Range(0, Sample.childCount)), this.Pool);
             trans.gameObject.SetActive(true);
             // Every sample must carry a RigidBodyBhv component.
-            RigidBodyBhv timg = trans.GetComponent<RigidBodyBhv>();
-            timg.AddForce(Vector2.one);
+            RigidBodyBhv body = trans.GetComponent<RigidBodyBhv>();
+            body.AddForce(Vector2.one);
             // This is the int overload, so angles are whole degrees from 0 to 179.
             trans.rotation = Quaternion.Euler(0f, 0f, Random.Range(0, 180));
             // Range is the full width and height. 1200×600 gives x in −600..600 and y in

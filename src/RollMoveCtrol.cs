@@ -40,9 +40,9 @@ public class RollMoveCtrol : MonoBehaviour
 
         if (Input.GetMouseButton(0)) 
         {
-            var dis = GetCamera().WorldToScreenPoint(this.transform.position);
+            var screenPos = GetCamera().WorldToScreenPoint(this.transform.position);
 			// Uses the object's own screen depth so the touch maps onto its plane.
-			ControlPos = GetCamera().ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, dis.z));
+			ControlPos = GetCamera().ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, screenPos.z));
             TargetPos = Vector3.zero;
             // Vector3.zero means "no target", so a touch landing exactly on the world origin sets
             // none.

@@ -28,9 +28,9 @@ public class SnakeBody{
 		tempPosition = transform.position + transform.up * bodyDistance;
 	}
 
-	public void SetRotation(Vector3 tempEuler){
-		icon.localEulerAngles = tempEuler;
-		tempEular = tempEuler;
+	public void SetRotation(Vector3 euler){
+		icon.localEulerAngles = euler;
+		tempEular = euler;
 	}
 }
 	
@@ -123,8 +123,8 @@ public class Snake : MonoBehaviour {
 			return;
 		}
 
-		Vector3 tarPos = direction.normalized * bodyDistance;
-		from.SetPos (to.transform.position - tarPos);
+		Vector3 offset = direction.normalized * bodyDistance;
+		from.SetPos (to.transform.position - offset);
 	}
 
     public void OnAddBody(EvtParam param)
@@ -167,11 +167,11 @@ public class Snake : MonoBehaviour {
 	/// is appended.
 	/// </summary>
 	private void CreateBody(int index){
-		SnakeBody tempTarget = null;
+		SnakeBody leader = null;
 		if (index == 0) {
-			tempTarget = headBody;
+			leader = headBody;
 		} else {
-			tempTarget = snakeBodies [index - 1];
+			leader = snakeBodies [index - 1];
 		}
 		Transform tempBody = DDOLSingleton<ObjectPoolManager>.Instance.Spawn(bodySource, transform);
 		// Segments cycle through five sprite indices.
@@ -180,8 +180,8 @@ public class Snake : MonoBehaviour {
 		// The head sorts at 100 and earlier segments draw above later ones. Past index 99 the
 		// order reaches zero or below.
 		SnakeBody snakeBody = new SnakeBody (tempBody, bodyDistance, 99 - index);
-		snakeBody.SetPos(tempTarget.transform.position + transform.up * bodyDistance);
-		tempBody.localEulerAngles = tempTarget.transform.localEulerAngles;
+		snakeBody.SetPos(leader.transform.position + transform.up * bodyDistance);
+		tempBody.localEulerAngles = leader.transform.localEulerAngles;
 		snakeBodies.Add (snakeBody);
 	}
 

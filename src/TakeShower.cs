@@ -8,11 +8,11 @@ public class TakeShower : MonoBehaviour
 
     private int count;
 
-    public void SetAction(UnityAction action, bool jusetOnce = true)
+    public void SetAction(UnityAction action, bool justOnce = true)
     {
         work = true;
         ua = action;
-        once = jusetOnce;
+        once = justOnce;
     }
 
     public void StopWork()
