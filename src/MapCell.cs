@@ -24,7 +24,7 @@ public class MapCell
         {
             if (RunEnv.SceneCamera != null)
             {
-                return (Vector2)(trans.position - RunEnv.SceneCamera.transform.position);  //背景跟要摄像机保持一致
+                return trans.position - RunEnv.SceneCamera.transform.position;  //背景跟要摄像机保持一致
             }
             return Vector2.zero;
         }
