@@ -142,9 +142,9 @@ public class PathTouchMove : MonoBehaviour
             }
         }
 
-        var tempPoint = (anotherNearestPoint - nearestPoint).normalized;
-        var proj = Vector3.Dot(tempPoint, pos - nearestPoint);
-        return nearestPoint + tempPoint * Mathf.Clamp(proj, 0, (anotherNearestPoint - nearestPoint).magnitude);
+        var direction = (anotherNearestPoint - nearestPoint).normalized;
+        var proj = Vector3.Dot(direction, pos - nearestPoint);
+        return nearestPoint + direction * Mathf.Clamp(proj, 0, (anotherNearestPoint - nearestPoint).magnitude);
     }
 
     public void OverlapCheck()
@@ -157,8 +157,7 @@ public class PathTouchMove : MonoBehaviour
         // Uses the shared buffer of 10 and passes only the first hit. onDrop gets null when
         // nothing overlaps, so listeners must accept null.
         int count = coll.OverlapCollider(filter, colliders);
-        int l = count;
-        if(l > 0)
+        if(count > 0)
         {
             onDrop?.Invoke(colliders[0].gameObject);
         }
